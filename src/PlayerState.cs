@@ -315,7 +315,3 @@ public class PlayerState : MonoBehaviour {
 
 	
 }
-
-public enum GameState {
-	none, playing, end,
-}

@@ -1,0 +1,105 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public partial class Game
+{
+    /// <summary>Runs the scene, taking typed lines: click NAME, toggle NAME, slide NAME V, type NAME TEXT,
+    /// swipe up|down|left|right, tap X Y, wait SECONDS, show. Start with --bundles for worlds from
+    /// downloaded bundles (the product's default) instead of the editor's local levels.</summary>
+    public static void Main(string[] args)
+    {
+        var game = new Game(!args.Contains("--bundles"));
+        Engine.Frames(1);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            if (line.Trim().Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            try { Console.Write(game.Do(line)); }
+            catch (Exception e) { Console.WriteLine("cannot: " + e.Message); }
+        }
+    }
+
+    static GameObject _Find(string name)
+    {
+        var g = GameObject.Find(name);
+        if (g == null) throw new ArgumentException("no active object named " + name);
+        return g;
+    }
+
+    /// <summary>Does one typed line as a player would, then lets the game run; returns what show prints.</summary>
+    public string Do(string line)
+    {
+        var w = line.Trim().Split(new[] { ' ' }, 3);
+        string arg = w.Length > 1 ? w[1] : "";
+        float f;
+        switch (w[0])
+        {
+            case "click":
+                var b = _Find(arg).GetComponent<Button>();
+                if (b.interactable) b.onClick.Invoke();
+                break;
+            case "toggle": var t = _Find(arg).GetComponent<Toggle>(); t.isOn = !t.isOn; break;
+            case "slide": _Find(arg).GetComponent<Slider>().value = float.Parse(w[2], CultureInfo.InvariantCulture); break;
+            case "type": _Find(arg).GetComponent<InputField>().text = w.Length > 2 ? w[2] : ""; break;
+            case "swipe": Swipe(arg); break;
+            case "tap": Tap(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)); break;
+            case "wait": Engine.Frames(float.Parse(arg, CultureInfo.InvariantCulture)); return "";
+            case "show": return Show();
+            default: throw new ArgumentException("unknown command " + w[0]);
+        }
+        Engine.Frames(1.5f);
+        return "";
+    }
+
+    static void _Touch(TouchPhase phase, Vector2 position, Vector2 delta)
+    {
+        Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = position, deltaPosition = delta });
+        Engine.Frame();
+    }
+
+    /// <summary>A finger's swipe across the middle of the screen: 500 pixels over ten frames.</summary>
+    public void Swipe(string direction)
+    {
+        var d = direction == "up" ? new Vector2(0, 50) : direction == "down" ? new Vector2(0, -50)
+            : direction == "left" ? new Vector2(-50, 0) : direction == "right" ? new Vector2(50, 0) : throw new ArgumentException(direction);
+        var p = new Vector2(540, 960) - d * 5;
+        _Touch(TouchPhase.Began, p, Vector2.zero);
+        for (int i = 0; i < 10; i++) { p = p + d; _Touch(TouchPhase.Moved, p, d); }
+        _Touch(TouchPhase.Ended, p, Vector2.zero);
+    }
+
+    public void Tap(float x, float y)
+    {
+        _Touch(TouchPhase.Began, new Vector2(x, y), Vector2.zero);
+        _Touch(TouchPhase.Ended, new Vector2(x, y), Vector2.zero);
+    }
+
+    /// <summary>What the screen would show: the active panels and their texts, the coins, the level and
+    /// the cube's cell, the camera.</summary>
+    public string Show()
+    {
+        var s = new StringWriter();
+        var canvas = GameObject.Find("Canvas").transform;
+        var panels = canvas.Cast<Transform>().Where(c => c.gameObject.activeSelf).Select(c => c.name).ToList();
+        if (UIManager.instance.listLevel.activeSelf) panels.Add("ListLevel");
+        s.WriteLine("panels: " + string.Join(", ", panels));
+        foreach (var text in canvas.GetComponentsInChildren<Text>().Where(x => x.text != ""))
+            s.WriteLine("  " + text.name + ": " + text.text.Replace(Environment.NewLine, " | ").Trim(' ', '|'));
+        foreach (var button in canvas.GetComponentsInChildren<Button>().Where(x => !x.interactable))
+            s.WriteLine("  " + button.name + ": off");
+        s.WriteLine("coins: " + PlayerPrefs.GetInt(CoinTable.COIN_KEY));
+        var lm = LevelManager.Instance;
+        var pos = player.transform.position;
+        s.WriteLine("level: " + (lm.data == null ? "none" : lm.worldName + "/" + lm.levelName) + "  state: " + PlayerState.gameState
+            + "  cube: " + pos + "  inventory: " + string.Join(",", player.GetComponent<Inventory>().item ?? new System.Collections.Generic.List<string>()));
+        var cam = Camera.main;
+        s.WriteLine("camera: turned " + GameObject.Find("CameraPivot").transform.eulerAngles.y.ToString("F0") + "  field of view " + cam.fieldOfView.ToString("F1"));
+        if (GUI.labels.Count > 0) s.WriteLine("label: " + GUI.labels[0]);
+        return s.ToString();
+    }
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+using Xunit;
+using static Session;
+
+public class StartTests
+{
+    [Fact]
+    public void SavedCoinsShowInTheCoinTexts()
+    {
+        Start();
+        PlayerPrefs.SetInt(CoinTable.COIN_KEY, 120);
+        Start(DataFolder);
+        Assert.Equal("120", Text("CoinText"));
+        Assert.Contains("Debugger ready.", Text("Debugger"));
+    }
+
+    [Fact]
+    public void FirstRunWritesTheSettingsAndAppliesThem()
+    {
+        var game = Start();
+        foreach (var key in new[] { OptionUI.KEY_MUSIC, OptionUI.KEY_EFFECT, OptionUI.KEY_WEATHER, OptionUI.KEY_SHADOW })
+            Assert.Equal(1, PlayerPrefs.GetInt(key));
+        Assert.Equal(0.15f, PlayerPrefs.GetFloat(OptionUI.KEY_SWIPE));
+        Assert.Equal(1f, SoundManager.instance.backGroundSound.volume);
+        Assert.Equal(ShadowQuality.Disable, QualitySettings.shadows);
+        Assert.Equal(0.15f, game.player.GetComponent<PlayerControl>().limitDrag);
+    }
+
+    [Fact]
+    public void AnUnlockedLevelShowsItsNumberAndOneWithNoFileStaysLocked()
+    {
+        var game = Start();
+        new GameObject("End").AddComponent<EndPoint>().nextLevel = new LevelData { worldName = "w1", levelName = "1" };
+        One<EndPoint>().UnlockNextLevel();
+        game.Do("click WorldMap");
+        Assert.True(GameObject.Find("Level1").transform.GetChild(0).gameObject.activeSelf);
+        Assert.False(GameObject.Find("Level2").transform.GetChild(0).gameObject.activeSelf);
+    }
+}
