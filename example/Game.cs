@@ -120,6 +120,7 @@ public partial class Game
         player.transform.position = new Vector3(0, 1, -50);
         var box = player.AddComponent<BoxCollider>();
         box.isTrigger = true;
+        box.size = new Vector3(0.8f, 0.8f, 0.8f);
         var control = player.AddComponent<PlayerControl>();
         control.fallSpeed = 10;
         control.startDrag = 0.01f;
@@ -150,8 +151,9 @@ public partial class Game
         // Main menu
         var main = Ui("Main", canvas);
         ui.main = main;
-        var coinMain = Ui("CoinUImain", main.transform);
+        var coinMain = Ui("CoinUImain", canvas);
         var coinText = Txt("CoinText", coinMain.transform);
+        Btn("CoinCheat", coinMain.transform, () => CoinTable.instance.Change());
         Btn("WorldMap", main.transform, ui.OpenWorldLevel);
         Btn("About", main.transform, ui.About);
         Btn("Option", main.transform, ui.OptionButton);

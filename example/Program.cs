@@ -62,14 +62,14 @@ public partial class Game
         Engine.Frame();
     }
 
-    /// <summary>A finger's swipe across the middle of the screen: 500 pixels over ten frames.</summary>
-    public void Swipe(string direction)
+    /// <summary>A finger's swipe across the middle of the screen: 50 pixels a frame, ten frames.</summary>
+    public void Swipe(string direction, int frames = 10)
     {
         var d = direction == "up" ? new Vector2(0, 50) : direction == "down" ? new Vector2(0, -50)
             : direction == "left" ? new Vector2(-50, 0) : direction == "right" ? new Vector2(50, 0) : throw new ArgumentException(direction);
         var p = new Vector2(540, 960) - d * 5;
         _Touch(TouchPhase.Began, p, Vector2.zero);
-        for (int i = 0; i < 10; i++) { p = p + d; _Touch(TouchPhase.Moved, p, d); }
+        for (int i = 0; i < frames; i++) { p = p + d; _Touch(TouchPhase.Moved, p, d); }
         _Touch(TouchPhase.Ended, p, Vector2.zero);
     }
 

@@ -90,6 +90,7 @@ public class LevelManager : MonoBehaviour {
             ClearData();
         }
         data = Instantiate<GameObject>(levels[index], Vector3.zero, levels[index].transform.rotation);
+        data.GetComponent<LevelState>().Init(worldName + "." + levelName);
         GenPointEndEffect(FindObjectOfType<EndPoint>().transform);
         _weather.Init();
         //Save world and level playing

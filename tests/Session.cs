@@ -22,3 +22,21 @@ public static class Session
     public static bool Active(string name) => GameObject.Find(name) != null;
     public static T One<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 }
+
+public static class Play
+{
+    /// <summary>Starts the game with the given level of w1 saved as the one being played, and plays it.</summary>
+    public static Game Level(int level)
+    {
+        var game = Session.Start();
+        FileData.SaveFile(new LevelData { worldName = "w1", levelName = level.ToString() }, LevelManager.FILE_DATA_LEVEL_NAME);
+        game.Do("click Play");
+        return game;
+    }
+
+    public static Vector3 Cube(this Game game) => game.player.transform.position;
+    public static T[] InLevel<T>() => LevelManager.Instance.data.GetComponentsInChildren<T>(true);
+    public static Transform PlainMover => InLevel<Mover>().First(m => m.GetType() == typeof(Mover)).transform;
+    public static Interactive Gate(string id) => InLevel<Interactive>().First(i => i.iTrigger.GetComponent<ITrigger>().id == id);
+    public static bool Played(string clip) => SoundManager.instance.audioSource.played.Contains(clip);
+}
