@@ -115,7 +115,7 @@ public partial class Game
         Go("FPS", null).AddComponent<FPSDisplay>();
         Txt("Debugger", canvas).gameObject.AddComponent<Debugger>();
 
-        // Player: the cube, child 0 a shadow, child 1 the skin; the save-me marker beside it.
+        // Player: the cube, child 0 its base, child 1 the skin; the save-me marker beside it.
         player = Go("Player", null);
         player.transform.position = new Vector3(0, 1, -50);
         var box = player.AddComponent<BoxCollider>();
@@ -125,7 +125,7 @@ public partial class Game
         control.fallSpeed = 10;
         control.startDrag = 0.01f;
         var state = player.AddComponent<PlayerState>();
-        Go("Shadow", player.transform);
+        Go("Base", player.transform);
         Block("Skin", player.transform, Vector3.zero, false);
         state.debug = Go("SaveMePoint", null);
         state.dieEffect = Effect("DieEffect", 2); state.dieByWater = Effect("DieByWater", 2);
@@ -319,7 +319,7 @@ public partial class Game
         var pulse = ui.listLevel.AddComponent<AnimationButtonLevel>();
         pulse.speed = 0.01f; pulse.offset = 0.2f; pulse.timeDelay = 0.2f;
         ui.listLevel.SetActive(false);
-        ui.backListLevel = Ui("BackListLevel", Go("ListCanvas", null, typeof(RectTransform)).transform, false);
+        ui.backListLevel = Ui("BackListLevel", GameObject.Find("Canvas").transform, false);
         ui.backListLevel.AddComponent<Button>().onClick.AddListener(ui.BackButtonLevel);
     }
 }

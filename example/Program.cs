@@ -90,16 +90,29 @@ public partial class Game
         s.WriteLine("panels: " + string.Join(", ", panels));
         foreach (var text in canvas.GetComponentsInChildren<Text>().Where(x => x.text != ""))
             s.WriteLine("  " + text.name + ": " + text.text.Replace(Environment.NewLine, " | ").Trim(' ', '|'));
+        foreach (var field in canvas.GetComponentsInChildren<InputField>())
+            s.WriteLine("  " + field.name + ": " + field.text);
         foreach (var button in canvas.GetComponentsInChildren<Button>().Where(x => !x.interactable))
             s.WriteLine("  " + button.name + ": off");
         s.WriteLine("coins: " + PlayerPrefs.GetInt(CoinTable.COIN_KEY));
         var lm = LevelManager.Instance;
         var pos = player.transform.position;
         s.WriteLine("level: " + (lm.data == null ? "none" : lm.worldName + "/" + lm.levelName) + "  state: " + PlayerState.gameState
-            + "  cube: " + pos + "  inventory: " + string.Join(",", player.GetComponent<Inventory>().item ?? new System.Collections.Generic.List<string>()));
+            + "  cube: " + pos + " " + player.transform.GetChild(1).name + "  inventory: " + string.Join(",", player.GetComponent<Inventory>().item ?? new System.Collections.Generic.List<string>()));
         var cam = Camera.main;
         s.WriteLine("camera: turned " + GameObject.Find("CameraPivot").transform.eulerAngles.y.ToString("F0") + "  field of view " + cam.fieldOfView.ToString("F1"));
         if (GUI.labels.Count > 0) s.WriteLine("label: " + GUI.labels[0]);
+        foreach (var level in UnityEngine.Object.FindObjectsOfType<LevelButton>())
+            s.WriteLine("  " + level.name + (level.transform.GetChild(0).gameObject.activeSelf ? " unlocked" : " locked")
+                + " at " + OnScreen(level.transform).x.ToString("F0") + " " + OnScreen(level.transform).y.ToString("F0"));
         return s.ToString();
+    }
+
+    /// <summary>Where the world map's camera shows an object on the screen.</summary>
+    public Vector2 OnScreen(Transform t)
+    {
+        Vector3 p = listCamera.transform.InverseTransformPoint(t.position);
+        float scale = Screen.height / 2f / p.z / (float)Math.Tan(listCamera.fieldOfView * Mathf.Deg2Rad / 2f);
+        return new Vector2(Screen.width / 2f + p.x * scale, Screen.height / 2f + p.y * scale);
     }
 }

@@ -134,7 +134,7 @@ namespace UnityEngine
                 if (endOfFrame || r.wait is WaitForEndOfFrame) ready = endOfFrame && r.wait is WaitForEndOfFrame;
                 else if (r.frame == frame) ready = false;
                 else if (r.wait is WaitForSeconds) ready = Time.time >= r.until;
-                else if (r.wait is WWW) ready = ((WWW)r.wait).isDone;
+                else if (r.wait is WWW) ready = ((WWW)r.wait).Wait();
                 else if (r.wait is Coroutine) ready = !routines.Contains((Coroutine)r.wait);
                 else ready = true;
                 if (ready) Step(r);

@@ -287,10 +287,13 @@ namespace UnityEngine
         public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields));
     }
 
-    /// <summary>A real HTTP request, GET or (with data) a form POST, run on a thread until isDone.</summary>
+    /// <summary>A real HTTP request, GET or (with data) a form POST, run on a thread until isDone. Frames run
+    /// faster than real time here, so a coroutine waiting on it holds the frame until it is done.</summary>
     public class WWW
     {
-        public volatile bool isDone;
+        readonly System.Threading.ManualResetEventSlim done = new System.Threading.ManualResetEventSlim();
+        public bool isDone => done.IsSet;
+        internal bool Wait() => done.Wait(15000);
         public string error;
         public byte[] bytes = new byte[0];
         public string text => Encoding.UTF8.GetString(bytes);
@@ -316,7 +319,7 @@ namespace UnityEngine
                     error = r != null ? (int)r.StatusCode + " " + r.StatusDescription : e.Message;
                 }
                 catch (Exception e) { error = e.Message; }
-                isDone = true;
+                done.Set();
             }) { IsBackground = true }.Start();
         }
     }

@@ -18,7 +18,8 @@ public static class Session
     }
 
     public static string DataFolder => Application.persistentDataPath;
-    public static string Text(string name) => GameObject.Find(name).GetComponent<Text>().text;
+    public static string Text(string name) =>
+        GameObject.Find(name).GetComponent<Text>()?.text ?? GameObject.Find(name).GetComponent<InputField>().text;
     public static bool Active(string name) => GameObject.Find(name) != null;
     public static T One<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 }
