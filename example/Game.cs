@@ -179,7 +179,7 @@ public partial class Game
         scroll.unlockButton = Btn("Unlock", list.transform, scroll.UnlockCharacterButton).gameObject;
         Txt("Price", scroll.unlockButton.transform);
         scroll.nameCharacter = Txt("CharacterName", list.transform);
-        var characters = new[] { new Character { name = "Cube" }, new Character { name = "Dice", cost = 50 },
+        var characters = new[] { new Character { name = "Cube", keyStore = "" }, new Character { name = "Dice", cost = 50, keyStore = "" },
             new Character { name = "Gold", cost = 2, isBuyMoney = true, keyStore = "Gold" } };
         foreach (var ch in characters)
         {
