@@ -7,8 +7,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The start: does the engine's part. It loads the main scene as the editor would have saved it (every
-/// object the scripts look up or take in inspector fields, UI events wired), with a world w1 of small
-/// levels, then runs frames. Art is a blank placeholder.
+/// object the scripts look up or take in inspector fields, UI events wired), with worlds w1 and w2 of
+/// small levels, then runs frames. Art is a blank placeholder.
 /// </summary>
 public partial class Game
 {
@@ -142,7 +142,13 @@ public partial class Game
             g.AddComponent<ObjectRotation>().speed = 90;
             return g;
         });
-        lm.worlds = new List<World> { new World { name = "w1", levels = Levels.World1() } };
+        lm.worlds = new List<World>();
+        foreach (var world in Levels.worlds.Keys)
+        {
+            var levels = Levels.World(world);
+            if (testLocal) lm.worlds.Add(new World { name = world, levels = levels });
+            else AssetBundle.Register(world, levels.ToArray());
+        }
 
         var ui = Go("UIManager", null).AddComponent<UIManager>();
         var admob = Go("AdMob", null).AddComponent<AdMob>();
@@ -285,11 +291,12 @@ public partial class Game
         _BuildWorldMap(ui);
     }
 
-    /// <summary>The world map: level buttons in 3D far below the game, seen by their own camera.</summary>
+    /// <summary>The world map: level buttons in 3D far below the game, a group a world, seen by their own
+    /// camera.</summary>
     void _BuildWorldMap(UIManager ui)
     {
         var camRig = Go("ListCameraRig", null);
-        camRig.transform.position = new Vector3(2, -200, -10);
+        camRig.transform.position = new Vector3(3, -200, -15);
         listCamera = Go("ListCamera", camRig.transform).AddComponent<Camera>();
         listCamera.gameObject.AddComponent<CameraUI>();
         ui.listLevel = Go("ListLevel", null);
@@ -299,21 +306,30 @@ public partial class Game
         view.panel = (RectTransform)Ui("LevelPanel", ui.listLevel.transform).transform;
         view.center = (RectTransform)Ui("LevelCenter", ui.listLevel.transform).transform;
         view.speed = 30;
-        var group = Ui("World1", view.panel);
         var create = ui.listLevel.AddComponent<CreateLevelButton>();
         create.numberList = new List<GameObject>();
-        var buttons = new List<GameObject>();
-        for (int i = 0; i < Levels.Count; i++)
+        for (int i = 0; i < 9; i++)
         {
             int n = i;
             create.numberList.Add(Prefab(() => Go("Number" + (n + 1), null)));
-            var b = Ui("Level" + i, group.transform);
-            b.transform.localPosition = new Vector3(i * 200, 0, 0);
-            var lb = b.AddComponent<LevelButton>();
-            lb.worldName = "w1"; lb.levelName = i.ToString();
-            b.AddComponent<BoxCollider>().size = new Vector3(100, 100, 10);
-            Ui("Number", b.transform);
-            buttons.Add(b);
+        }
+        var buttons = new List<GameObject>();
+        float x = 0;
+        foreach (var world in Levels.worlds)
+        {
+            var group = Ui("World" + world.Key.Substring(1), view.panel);
+            group.transform.localPosition = new Vector3(x, 0, 0);
+            for (int i = 0; i < world.Value.Length; i++, x += 200)
+            {
+                var b = Ui((world.Key == "w1" ? "Level" : world.Key + "Level") + i, group.transform);
+                b.transform.localPosition = new Vector3(i * 200, 0, 0);
+                var lb = b.AddComponent<LevelButton>();
+                lb.worldName = world.Key; lb.levelName = i.ToString();
+                b.AddComponent<BoxCollider>().size = new Vector3(100, 100, 10);
+                Ui("Number", b.transform);
+                buttons.Add(b);
+            }
+            x += 200;
         }
         view.bttn = buttons.ToArray();
         var pulse = ui.listLevel.AddComponent<AnimationButtonLevel>();

@@ -2,28 +2,32 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// World w1, drawn as maps: each row a line of cells, the first row the farthest (+z). Between them the
-/// levels hold every kind of block.
+/// Worlds w1 and w2, drawn as maps: each row a line of cells, the first row the farthest (+z). Between
+/// them the levels of w1 hold every kind of block.
 /// </summary>
 public static class Levels
 {
     // # floor, P player point, c coin, W block one up, E end point, e end point one up, L elevator,
     // D elevator above that comes down each turn, M mover, w water, B bullet, I item "key",
     // T trigger "key", t trigger with no id, X gate opened by T, Y block moved by t, . nothing
-    static readonly string[][] maps =
+    public static readonly Dictionary<string, string[][]> worlds = new Dictionary<string, string[][]>
     {
-        new[] { "#E#", "#c#", "#cW", "#P#" },
-        new[] { ".We.", ".L..", "wPD.", ".#M.", "B###" },
-        new[] { ".E..", ".X.Y", ".Tt.", ".I..", ".P.." },
+        { "w1", new[] {
+            new[] { "#E#", "#c#", "#cW", "#P#" },
+            new[] { ".We.", ".L..", "wPD.", ".#M.", "B###" },
+            new[] { ".E..", ".X.Y", ".Tt.", ".I..", ".P.." } } },
+        { "w2", new[] { new[] { "#E.", "#c#", "P##" } } },
     };
 
-    public static int Count => maps.Length;
-
-    public static List<GameObject> World1()
+    /// <summary>The level prefabs of a world; the last level's end point leads to the other world.</summary>
+    public static List<GameObject> World(string name)
     {
         var levels = new List<GameObject>();
+        var maps = worlds[name];
         Engine.MakingTemplates = true;
-        for (int i = 0; i < maps.Length; i++) levels.Add(_Level(i, maps[i]));
+        for (int i = 0; i < maps.Length; i++)
+            levels.Add(_Level(i, maps[i], i + 1 < maps.Length ? new LevelData { worldName = name, levelName = (i + 1).ToString() }
+                : new LevelData { worldName = name == "w1" ? "w2" : "w1", levelName = "0" }));
         Engine.MakingTemplates = false;
         return levels;
     }
@@ -46,7 +50,7 @@ public static class Levels
         return m;
     }
 
-    static GameObject _Level(int index, string[] map)
+    static GameObject _Level(int index, string[] map, LevelData next)
     {
         var level = new GameObject("Level" + index);
         level.AddComponent<LevelState>();
@@ -84,7 +88,7 @@ public static class Levels
                 if (k == 'E' || k == 'e')
                 {
                     var end = _Block("EndPoint", t, x, k == 'e' ? 1 : 0, z).AddComponent<EndPoint>();
-                    end.nextLevel = new LevelData { worldName = "w1", levelName = ((index + 1) % maps.Length).ToString() };
+                    end.nextLevel = next;
                 }
                 if (k == 'L') _Mover<Elevator>(_Block("Elevator", t, x, 0, z), Direction.Up, 1, 5);
                 if (k == 'D') _Mover<Elevator>(_Block("Crusher", t, x, 2, z), Direction.Down, 1, 5).isTurnBase = true;

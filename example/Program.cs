@@ -24,9 +24,11 @@ public partial class Game
         }
     }
 
+    /// <summary>An active object by its name, or a button by its label.</summary>
     static GameObject _Find(string name)
     {
-        var g = GameObject.Find(name);
+        var g = GameObject.Find(name) ?? UnityEngine.Object.FindObjectsOfType<Button>()
+            .FirstOrDefault(b => b.GetComponentsInChildren<Text>().Any(t => t.text == name))?.gameObject;
         if (g == null) throw new ArgumentException("no active object named " + name);
         return g;
     }

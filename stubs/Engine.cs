@@ -283,6 +283,17 @@ namespace UnityEngine
                 foreach (var e in list) l.Add(Remap(e, map, depth + 1));
                 return l;
             }
+            var ev = v as Events.UnityEventBase;
+            if (ev != null)
+            {
+                var e = (Events.UnityEventBase)Activator.CreateInstance(v.GetType());
+                foreach (var d in ev.calls)
+                {
+                    var target = d.Target as Object; Object m;
+                    e.calls.Add(target != null && map.TryGetValue(target, out m) ? Delegate.CreateDelegate(d.GetType(), m, d.Method) : d);
+                }
+                return e;
+            }
             if (!v.GetType().IsSerializable || v is Delegate) return v;
             var copy = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(v.GetType());
             foreach (var f in v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))

@@ -354,16 +354,17 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public class UnityEvent
+    /// <summary>Listeners on objects inside a copied prefab are pointed at the copies, as the engine's
+    /// persistent listeners are.</summary>
+    public abstract class UnityEventBase { internal List<Delegate> calls = new List<Delegate>(); }
+    public class UnityEvent : UnityEventBase
     {
-        readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void Invoke() { foreach (var c in calls.ToList()) c(); }
+        public void Invoke() { foreach (UnityAction c in calls.ToList()) c(); }
     }
-    public class UnityEvent<T0>
+    public class UnityEvent<T0> : UnityEventBase
     {
-        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void Invoke(T0 arg) { foreach (var c in calls.ToList()) c(arg); }
+        public void Invoke(T0 arg) { foreach (UnityAction<T0> c in calls.ToList()) c(arg); }
     }
 }
