@@ -150,6 +150,22 @@ public partial class Game
             else AssetBundle.Register(world, levels.ToArray());
         }
 
+        var guides = Go("Guides", canvas).AddComponent<Guides>();
+        guides.isActive = true;
+        guides.events = new List<GuideEvent>();
+        foreach (var mode in new[] { Guideline.OffWhen.Swipe, Guideline.OffWhen.Rotate, Guideline.OffWhen.Pan, Guideline.OffWhen.Pinch })
+        {
+            int index = guides.events.Count;
+            guides.events.Add(new GuideEvent { nameEvent = "Guide" + mode, uiEvent = Prefab(() =>
+            {
+                var g = Go("Guide" + mode, null, typeof(RectTransform), typeof(SpriteRenderer));
+                g.AddComponent<Guideline>().Mode = mode;
+                Btn("GotIt", g.transform, () => Guides.instance.EventComplete(index));
+                return g;
+            }) });
+        }
+
+        swarm.NewLevel = guides.Init;
         var ui = Go("UIManager", null).AddComponent<UIManager>();
         var admob = Go("AdMob", null).AddComponent<AdMob>();
         var snapshot = Go("SnapshotShare", null).AddComponent<SnapshotShare>();
@@ -201,7 +217,7 @@ public partial class Game
 
         // In game
         ui.inGame = Ui("InGame", canvas, false);
-        Btn("Back", ui.inGame.transform, () => { LevelManager.Instance.SaveState(); ui.BackButtonLevel(); });
+        Btn("Back", ui.inGame.transform, () => { LevelManager.Instance.SaveState(); ui.BackButtonLevel(); guides.DeleteEvent(); });
         Btn("Exit", ui.inGame.transform, ui.Exit);
         Btn("Capture", ui.inGame.transform, snapshot.CaptureInGame);
         var coinGame = Txt("CoinInGame", ui.inGame.transform);

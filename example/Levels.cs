@@ -9,12 +9,13 @@ public static class Levels
 {
     // # floor, P player point, c coin, W block one up, E end point, e end point one up, L elevator,
     // D elevator above that comes down each turn, M mover, w water, B bullet, I item "key",
-    // T trigger "key", t trigger with no id, X gate opened by T, Y block moved by t, . nothing
+    // T trigger "key", t trigger with no id, X gate opened by T, Y block moved by t, v floor two down,
+    // . nothing
     public static readonly Dictionary<string, string[][]> worlds = new Dictionary<string, string[][]>
     {
         { "w1", new[] {
             new[] { "#E#", "#c#", "#cW", "#P#" },
-            new[] { ".We.", ".L..", "wPD.", ".#M.", "B###" },
+            new[] { "vWe.", ".L..", "wPD.", ".#M.", "B###" },
             new[] { ".E..", ".X.Y", ".Tt.", ".I..", ".P.." } } },
         { "w2", new[] { new[] { "#E.", "#c#", "P##" } } },
     };
@@ -85,6 +86,7 @@ public static class Levels
                     coin.AddComponent<Coin>();
                 }
                 if (k == 'W') _Block("Block", t, x, 1, z);
+                if (k == 'v') _Block("Pit", t, x, -2, z);
                 if (k == 'E' || k == 'e')
                 {
                     var end = _Block("EndPoint", t, x, k == 'e' ? 1 : 0, z).AddComponent<EndPoint>();

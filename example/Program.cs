@@ -8,7 +8,8 @@ using UnityEngine.UI;
 public partial class Game
 {
     /// <summary>Runs the scene, taking typed lines: click NAME, toggle NAME, slide NAME V, type NAME TEXT,
-    /// swipe up|down|left|right, tap X Y, wait SECONDS, show. Start with --bundles for worlds from
+    /// swipe up|down|left|right, pan up|down|left|right, pinch in|out, rotate PIXELS (a drag on the compass),
+    /// hold NAME SECONDS, tap X Y, wait SECONDS, show. Start with --bundles for worlds from
     /// downloaded bundles (the product's default) instead of the editor's local levels.</summary>
     public static void Main(string[] args)
     {
@@ -49,6 +50,9 @@ public partial class Game
             case "slide": _Find(arg).GetComponent<Slider>().value = float.Parse(w[2], CultureInfo.InvariantCulture); break;
             case "type": _Find(arg).GetComponent<InputField>().text = w.Length > 2 ? w[2] : ""; break;
             case "swipe": Swipe(arg); break;
+            case "pan": case "pinch": TwoFingers(w[0], arg); break;
+            case "rotate": Rotate(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+            case "hold": Hold(_Find(arg).GetComponent<Button>(), float.Parse(w[2], CultureInfo.InvariantCulture)); break;
             case "tap": Tap(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)); break;
             case "wait": Engine.Frames(float.Parse(arg, CultureInfo.InvariantCulture)); return "";
             case "show": return Show();
@@ -73,6 +77,47 @@ public partial class Game
         _Touch(TouchPhase.Began, p, Vector2.zero);
         for (int i = 0; i < frames; i++) { p = p + d; _Touch(TouchPhase.Moved, p, d); }
         _Touch(TouchPhase.Ended, p, Vector2.zero);
+    }
+
+    static void _Touches(TouchPhase phase, Vector2 a, Vector2 b, Vector2 da, Vector2 db)
+    {
+        Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = a, deltaPosition = da },
+            new Touch { fingerId = 1, phase = phase, position = b, deltaPosition = db });
+        Engine.Frame();
+    }
+
+    /// <summary>Two fingers, 300 pixels each: pan up|down|left|right moves them together, pinch in moves
+    /// them apart (zooms in), pinch out moves them together.</summary>
+    public void TwoFingers(string gesture, string direction)
+    {
+        bool apart = gesture == "pinch" && direction == "in";
+        Vector2 a = new Vector2(apart ? 440 : 140, 960), b = new Vector2(apart ? 640 : 940, 960), da, db;
+        if (gesture == "pinch") { da = new Vector2(apart ? -6 : 6, 0); db = da * -1; }
+        else da = db = direction == "up" ? new Vector2(0, 6) : direction == "down" ? new Vector2(0, -6)
+            : direction == "left" ? new Vector2(-6, 0) : new Vector2(6, 0);
+        _Touches(TouchPhase.Began, a, b, Vector2.zero, Vector2.zero);
+        for (int i = 0; i < 50; i++) { a = a + da; b = b + db; _Touches(TouchPhase.Moved, a, b, da, db); }
+        _Touches(TouchPhase.Ended, a, b, Vector2.zero, Vector2.zero);
+    }
+
+    /// <summary>A finger pressed on the compass drags the given pixels sideways and is held there.</summary>
+    public void Rotate(float pixels)
+    {
+        var p = new Vector2(540, 150);
+        _Touch(TouchPhase.Began, p, Vector2.zero);
+        _Find("RotateDrag").GetComponent<Button>().onClick.Invoke();
+        for (int i = 1; i <= 10; i++) _Touch(TouchPhase.Moved, p + new Vector2(pixels * i / 10, 0), new Vector2(pixels / 10, 0));
+        Engine.Frames(20);
+        _Touch(TouchPhase.Ended, p + new Vector2(pixels, 0), Vector2.zero);
+    }
+
+    /// <summary>A finger holds a button down for the given seconds.</summary>
+    public void Hold(Button button, float seconds)
+    {
+        _Touch(TouchPhase.Began, new Vector2(100, 150), Vector2.zero);
+        button.onClick.Invoke();
+        Engine.Frames(seconds);
+        _Touch(TouchPhase.Ended, new Vector2(100, 150), Vector2.zero);
     }
 
     public void Tap(float x, float y)
@@ -102,7 +147,11 @@ public partial class Game
         s.WriteLine("level: " + (lm.data == null ? "none" : lm.worldName + "/" + lm.levelName) + "  state: " + PlayerState.gameState
             + "  cube: " + pos + " " + player.transform.GetChild(1).name + "  inventory: " + string.Join(",", player.GetComponent<Inventory>().item ?? new System.Collections.Generic.List<string>()));
         var cam = Camera.main;
-        s.WriteLine("camera: turned " + GameObject.Find("CameraPivot").transform.eulerAngles.y.ToString("F0") + "  field of view " + cam.fieldOfView.ToString("F1"));
+        var pivot = GameObject.Find("CameraPivot").transform;
+        s.WriteLine("camera: turned " + pivot.eulerAngles.y.ToString("F0") + "  field of view " + cam.fieldOfView.ToString("F1")
+            + "  pivot " + pivot.position);
+        var guide = GameObject.Find("Guides").transform.Cast<Transform>().FirstOrDefault(g => g.gameObject.activeSelf);
+        if (guide != null) s.WriteLine("tutorial: " + guide.name);
         if (GUI.labels.Count > 0) s.WriteLine("label: " + GUI.labels[0]);
         foreach (var level in UnityEngine.Object.FindObjectsOfType<LevelButton>())
             s.WriteLine("  " + level.name + (level.transform.GetChild(0).gameObject.activeSelf ? " unlocked" : " locked")
