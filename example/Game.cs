@@ -53,7 +53,7 @@ public partial class Game
         return t;
     }
 
-    static GameObject Block(string name, Transform parent, Vector3 position, bool collider = true)
+    internal static GameObject Block(string name, Transform parent, Vector3 position, bool collider = true)
     {
         var g = Go(name, parent);
         g.transform.localPosition = position;

@@ -33,17 +33,6 @@ public static class Levels
         return levels;
     }
 
-    static GameObject _Block(string name, Transform parent, float x, float y, float z)
-    {
-        var g = new GameObject(name);
-        g.transform.SetParent(parent, false);
-        g.transform.localPosition = new Vector3(x, y, z);
-        g.AddComponent<MeshFilter>().mesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one) };
-        g.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-        g.AddComponent<BoxCollider>();
-        return g;
-    }
-
     static T _Mover<T>(GameObject g, Direction direction, int countMove, int speed) where T : Mover
     {
         var m = g.AddComponent<T>();
@@ -70,7 +59,16 @@ public static class Levels
             {
                 char k = map[r][c];
                 float x = c - (cols - 1) / 2f, z = (rows - 1) / 2f - r;
-                if ("#PcWeDBIX".IndexOf(k) >= 0) _Block("Floor", t, x, 0, z);
+                GameObject _Block(string name, float y) => Game.Block(name, t, new Vector3(x, y, z));
+                GameObject _Trigger(string name, string tag, float y, Vector3 scale)
+                {
+                    var g = _Block(name, y);
+                    g.tag = tag;
+                    g.GetComponent<BoxCollider>().isTrigger = true;
+                    g.transform.localScale = scale;
+                    return g;
+                }
+                if ("#PcWeDBIX".IndexOf(k) >= 0) _Block("Floor", 0);
                 if (k == 'P')
                 {
                     var p = new GameObject("PlayerPoint") { tag = PlayerState.POINT_PLAYER_TAG };
@@ -79,36 +77,25 @@ public static class Levels
                 }
                 if (k == 'c')
                 {
-                    var coin = _Block("Coin", t, x, 1, z);
-                    coin.tag = PlayerState.COIN_TAG;
-                    coin.GetComponent<BoxCollider>().isTrigger = true;
-                    coin.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-                    coin.AddComponent<Coin>();
+                    _Trigger("Coin", PlayerState.COIN_TAG, 1, new Vector3(0.5f, 0.5f, 0.5f)).AddComponent<Coin>();
                 }
-                if (k == 'W') _Block("Block", t, x, 1, z);
-                if (k == 'v') _Block("Pit", t, x, -2, z);
+                if (k == 'W') _Block("Block", 1);
+                if (k == 'v') _Block("Pit", -2);
                 if (k == 'E' || k == 'e')
                 {
-                    var end = _Block("EndPoint", t, x, k == 'e' ? 1 : 0, z).AddComponent<EndPoint>();
+                    var end = _Block("EndPoint", k == 'e' ? 1 : 0).AddComponent<EndPoint>();
                     end.nextLevel = next;
                 }
-                if (k == 'L') _Mover<Elevator>(_Block("Elevator", t, x, 0, z), Direction.Up, 1, 5);
-                if (k == 'D') _Mover<Elevator>(_Block("Crusher", t, x, 2, z), Direction.Down, 1, 5).isTurnBase = true;
-                if (k == 'M') _Mover<Mover>(_Block("Mover", t, x, 0, z), Direction.Left, 1, 5);
+                if (k == 'L') _Mover<Elevator>(_Block("Elevator", 0), Direction.Up, 1, 5);
+                if (k == 'D') _Mover<Elevator>(_Block("Crusher", 2), Direction.Down, 1, 5).isTurnBase = true;
+                if (k == 'M') _Mover<Mover>(_Block("Mover", 0), Direction.Left, 1, 5);
                 if (k == 'w')
                 {
-                    var water = _Block("Water", t, x, -0.4f, z);
-                    water.tag = PlayerState.WATER_TAG;
-                    water.GetComponent<BoxCollider>().isTrigger = true;
-                    water.transform.localScale = new Vector3(1, 0.2f, 1);
+                    _Trigger("Water", PlayerState.WATER_TAG, -0.4f, new Vector3(1, 0.2f, 1));
                 }
                 if (k == 'B')
                 {
-                    var bullet = _Block("Bullet", t, x, 1, z);
-                    bullet.tag = PlayerState.ENEMY_TAG;
-                    bullet.GetComponent<BoxCollider>().isTrigger = true;
-                    bullet.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-                    var loop = bullet.AddComponent<LoopMover>();
+                    var loop = _Trigger("Bullet", PlayerState.ENEMY_TAG, 1, new Vector3(0.5f, 0.5f, 0.5f)).AddComponent<LoopMover>();
                     loop.boxSize = 3;
                     loop.points = new[] { new GameObject("PointA").transform, new GameObject("PointB").transform };
                     loop.points[0].SetParent(t, false); loop.points[0].localPosition = new Vector3(x, 1, z);
@@ -116,19 +103,16 @@ public static class Levels
                 }
                 if (k == 'I')
                 {
-                    var item = _Block("Item", t, x, 1, z);
-                    item.GetComponent<BoxCollider>().isTrigger = true;
-                    item.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-                    item.AddComponent<Item>().id = "key";
+                    _Trigger("Item", "Untagged", 1, new Vector3(0.5f, 0.5f, 0.5f)).AddComponent<Item>().id = "key";
                 }
                 if (k == 'T' || k == 't')
                 {
-                    var trigger = _Block("Trigger", t, x, 0, z);
+                    var trigger = _Block("Trigger", 0);
                     trigger.AddComponent<ITrigger>().id = k == 'T' ? "key" : string.Empty;
                     if (k == 'T') triggerKey = trigger; else triggerFree = trigger;
                 }
-                if (k == 'X') gate = _Mover<Interactive>(_Block("Gate", t, x, 1, z), Direction.Up, 3, 10);
-                if (k == 'Y') block = _Mover<Interactive>(_Block("Lift", t, x, 1, z), Direction.Up, 3, 10);
+                if (k == 'X') gate = _Mover<Interactive>(_Block("Gate", 1), Direction.Up, 3, 10);
+                if (k == 'Y') block = _Mover<Interactive>(_Block("Lift", 1), Direction.Up, 3, 10);
             }
         if (gate != null) gate.iTrigger = triggerKey;
         if (block != null) block.iTrigger = triggerFree;

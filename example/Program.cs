@@ -39,7 +39,7 @@ public partial class Game
     {
         var w = line.Trim().Split(new[] { ' ' }, 3);
         string arg = w.Length > 1 ? w[1] : "";
-        float f;
+        Func<string, float> number = x => float.Parse(x, CultureInfo.InvariantCulture);
         switch (w[0])
         {
             case "click":
@@ -47,14 +47,14 @@ public partial class Game
                 if (b.interactable) b.onClick.Invoke();
                 break;
             case "toggle": var t = _Find(arg).GetComponent<Toggle>(); t.isOn = !t.isOn; break;
-            case "slide": _Find(arg).GetComponent<Slider>().value = float.Parse(w[2], CultureInfo.InvariantCulture); break;
+            case "slide": _Find(arg).GetComponent<Slider>().value = number(w[2]); break;
             case "type": _Find(arg).GetComponent<InputField>().text = w.Length > 2 ? w[2] : ""; break;
             case "swipe": Swipe(arg); break;
             case "pan": case "pinch": TwoFingers(w[0], arg); break;
-            case "rotate": Rotate(float.Parse(arg, CultureInfo.InvariantCulture)); break;
-            case "hold": Hold(_Find(arg).GetComponent<Button>(), float.Parse(w[2], CultureInfo.InvariantCulture)); break;
-            case "tap": Tap(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)); break;
-            case "wait": Engine.Frames(float.Parse(arg, CultureInfo.InvariantCulture)); return "";
+            case "rotate": Rotate(number(arg)); break;
+            case "hold": Hold(_Find(arg).GetComponent<Button>(), number(w[2])); break;
+            case "tap": Tap(number(arg), number(w[2])); break;
+            case "wait": Engine.Frames(number(arg)); return "";
             case "show": return Show();
             default: throw new ArgumentException("unknown command " + w[0]);
         }

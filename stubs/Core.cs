@@ -67,7 +67,7 @@ namespace UnityEngine
         internal Component Attach(Type type)
         {
             var c = (Component)Activator.CreateInstance(type, true);
-            c.gameObject = this; c.template = template;
+            c.gameObject = this;
             comps.Add(c);
             return c;
         }
@@ -102,7 +102,6 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        internal bool template;
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }

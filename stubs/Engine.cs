@@ -54,7 +54,7 @@ namespace UnityEngine
                 var b = c as Behaviour;
                 if (b == null || b.destroyed || g.destroyed) continue;
                 if (act && !b.awoken) { b.awoken = true; Send(b, "Awake"); }
-                bool en = act && b.enabled && !b.destroyed && !g.destroyed;
+                bool en = act && b.enabled;
                 if (en != b.onEnabled)
                 {
                     b.onEnabled = en;
@@ -66,7 +66,7 @@ namespace UnityEngine
             foreach (var ch in g.transform.children.ToList()) Refresh(ch.gameObject);
         }
 
-        internal static object Send(Component c, string message, object arg = null)
+        internal static void Send(Component c, string message, object arg = null)
         {
             var type = c.GetType(); string key = type.FullName + ":" + message;
             MethodInfo m;
@@ -77,16 +77,13 @@ namespace UnityEngine
                         .FirstOrDefault(x => x.Name == message && x.GetParameters().Length == (arg == null ? 0 : 1));
                 methods[key] = m;
             }
-            if (m == null || !(c is MonoBehaviour)) return null;
+            if (m == null || !(c is MonoBehaviour)) return;
             try
             {
-                var result = m.Invoke(c, arg == null ? null : new[] { arg });
-                var e = result as IEnumerator;
+                var e = m.Invoke(c, arg == null ? null : new[] { arg }) as IEnumerator;
                 if (e != null) ((MonoBehaviour)c).StartCoroutine(e);
-                return result;
             }
             catch (TargetInvocationException ex) { Debug.LogError(message + " of " + c + ": " + ex.InnerException); }
-            return null;
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator e)
@@ -218,7 +215,7 @@ namespace UnityEngine
             loading++;
             try
             {
-                copy = Copy(src, map, true);
+                copy = Copy(src, map);
                 foreach (var kv in map.ToList()) CopyFields(kv.Key, kv.Value, map);
             }
             finally { loading--; }
@@ -229,7 +226,7 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        static GameObject Copy(GameObject src, Dictionary<Object, Object> map, bool root)
+        static GameObject Copy(GameObject src, Dictionary<Object, Object> map)
         {
             bool tpl = MakingTemplates; MakingTemplates = false;
             var g = src.transform is RectTransform ? new GameObject(src.name, typeof(RectTransform)) : new GameObject(src.name);
@@ -242,10 +239,8 @@ namespace UnityEngine
             foreach (var c in src.comps) if (!(c is Transform) && !c.destroyed) map[c] = g.Attach(c.GetType());
             foreach (var ch in src.transform.children)
             {
-                var cg = Copy(ch.gameObject, map, false);
-                scene.Remove(cg);
+                var cg = Copy(ch.gameObject, map);
                 cg.transform._parent = g.transform; g.transform.children.Add(cg.transform);
-                scene.Add(cg);
             }
             return g;
         }

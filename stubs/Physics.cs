@@ -98,13 +98,14 @@ namespace UnityEngine
         internal static void Step()
         {
             var cs = Colliders().ToArray();
+            var bounds = cs.Select(c => c.bounds).ToArray();
             var now = new HashSet<string>();
             var begun = new List<Collider[]>();
             for (int i = 0; i < cs.Length; i++)
                 for (int j = i + 1; j < cs.Length; j++)
                 {
                     if (!cs[i].isTrigger && !cs[j].isTrigger || cs[i].gameObject == cs[j].gameObject) continue;
-                    if (!Overlap(cs[i].bounds, cs[j].bounds)) continue;
+                    if (!Overlap(bounds[i], bounds[j])) continue;
                     string key = Math.Min(cs[i].id, cs[j].id) + ":" + Math.Max(cs[i].id, cs[j].id);
                     now.Add(key);
                     if (!overlaps.Contains(key)) begun.Add(new[] { cs[i], cs[j] });

@@ -55,7 +55,7 @@ public class MenuTests
         Assert.Equal("50 c", Text("Price"));
         game.Do("click Unlock");
         Assert.True(Active("Unlock"));
-        Assert.True(Played("hitTrap"));
+        Assert.True(Play.Played("hitTrap"));
         CoinTable.instance.SaveCoin(60);
         game.Do("click Unlock");
         Assert.False(Active("Unlock"));
@@ -67,8 +67,6 @@ public class MenuTests
         Assert.Equal(1, FileData.LoadFile<CharactersData>(ScrollRectSnap_CS.CHARACTERS_FILE).characterSelected);
         Assert.Equal("Dice(Clone)", game.player.transform.GetChild(1).name);
     }
-
-    static bool Played(string clip) => SoundManager.instance.audioSource.played.Contains(clip);
 
     [Fact]
     public void OptionsAreSavedAppliedAndKeptOverARestart()
