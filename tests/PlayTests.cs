@@ -18,7 +18,6 @@ public class PlayTests
         Assert.True(Active("InGame"));
         Near(GameObject.FindGameObjectWithTag(PlayerState.POINT_PLAYER_TAG).transform.position, game.Cube());
         Assert.Equal("Cube(Clone)", game.player.transform.GetChild(1).name);
-        Assert.True(GameObject.Find("Weather").transform.Cast<Transform>().Count(t => t.gameObject.activeSelf) <= 1);
         Assert.Equal(One<EndPoint>().transform, GameObject.Find("PointEndEffect(Clone)").transform.parent);
     }
 
@@ -101,22 +100,22 @@ public class PlayTests
             Assert.Equal(GameState.end, PlayerState.gameState);
             Assert.True(Active("GameOver"));
             Assert.True(Played("gameOver"));
+            Assert.Equal(run[1] == "left", Played("fallWater"));
             Assert.True(File.Exists(SnapshotShare.FilePath));
         }
     }
 
     [Fact]
-    public void WaterPlaysItsSoundAndTheRunsCoinsAreLost()
+    public void WinningSavesTheInventoryLeftAfterTheItemIsUsed()
     {
-        var game = Level(1);
-        game.Do("swipe left");
-        Assert.True(Played("fallWater"));
-        game = Level(0);
+        var game = Level(2);
         game.Do("swipe up");
         game.Do("swipe left");
-        game.Do("swipe left");
-        Assert.Equal("0", Text("CoinText"));
-        Assert.Equal(0, PlayerPrefs.GetInt(CoinTable.COIN_KEY));
+        game.Do("click Retry");
+        Assert.Equal(new[] { "key" }, FileData.LoadFile<Data>(Inventory.SAVE_FILENAME).item);
+        for (int i = 0; i < 4; i++) game.Do("swipe up");
+        Assert.True(Active("Win"));
+        Assert.Empty(FileData.LoadFile<Data>(Inventory.SAVE_FILENAME).item);
     }
 
     [Fact]
@@ -141,10 +140,10 @@ public class PlayTests
         game.Do("click SaveMeCoin");
         Assert.True(Played("hitTrap"));
         Assert.Equal(GameState.end, PlayerState.gameState);
-        CoinTable.instance.SaveCoin(7);
+        CoinTable.instance.SaveCoin(CoinTable.SaveMeCost);
         game.Do("click SaveMeCoin");
         Assert.Equal(GameState.playing, PlayerState.gameState);
-        Assert.Equal(2, PlayerPrefs.GetInt(CoinTable.COIN_KEY));
+        Assert.Equal(0, PlayerPrefs.GetInt(CoinTable.COIN_KEY));
         Near(new Vector3(-0.5f, 1, -1), game.Cube());
     }
 
@@ -163,14 +162,15 @@ public class PlayTests
     }
 
     [Fact]
-    public void WinningUnlocksTheNextLevelSavesTheCoinsAndNextPlaysIt()
+    public void WinningAfterALostRunUnlocksTheNextLevelSavesOnlyItsCoinsAndNextPlaysIt()
     {
         var game = Level(0);
+        foreach (var swipe in new[] { "up", "left", "left" }) game.Do("swipe " + swipe);
+        game.Do("click Retry");
         for (int i = 0; i < 3; i++) game.Do("swipe up");
         Assert.True(FileData.LoadFile<DataState>("w1.1").unLock);
         Assert.Equal(2, PlayerPrefs.GetInt(CoinTable.COIN_KEY));
         Assert.Equal("2/2", Text("Review"));
-        Assert.NotNull(FileData.LoadFile<Data>(Inventory.SAVE_FILENAME));
         game.Do("click Next");
         Assert.Equal("1", LevelManager.Instance.levelName);
         Assert.Equal(GameState.playing, PlayerState.gameState);

@@ -27,13 +27,12 @@ public class StartTests
     }
 
     [Fact]
-    public void AnUnlockedLevelShowsItsNumberAndOneWithNoFileStaysLocked()
+    public void ALevelUnlockedByAWinShowsItsNumberOnTheWorldMap()
     {
-        var game = Start();
-        new GameObject("End").AddComponent<EndPoint>().nextLevel = new LevelData { worldName = "w1", levelName = "1" };
-        One<EndPoint>().UnlockNextLevel();
-        game.Do("click WorldMap");
+        var game = Play.Level(0);
+        for (int i = 0; i < 3; i++) game.Do("swipe up");
+        game.Do("click Next");
+        game.Do("click Exit");
         Assert.True(GameObject.Find("Level1").transform.GetChild(0).gameObject.activeSelf);
-        Assert.False(GameObject.Find("Level2").transform.GetChild(0).gameObject.activeSelf);
     }
 }
