@@ -61,8 +61,8 @@ namespace UnityEngine
             foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
         }
         public bool activeSelf => _active;
-        public bool activeInHierarchy => _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        [Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+        internal bool activeInHierarchy => _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        [Obsolete] public bool active => activeInHierarchy;
         public void SetActive(bool value) { if (_active == value) return; _active = value; Engine.Refresh(this); }
         internal Component Attach(Type type)
         {
@@ -82,7 +82,7 @@ namespace UnityEngine
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => comps.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
-        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
+        internal T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -104,7 +104,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+        public string tag => gameObject.tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
@@ -158,11 +158,11 @@ namespace UnityEngine
             set { lr = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 lossyScale => _parent == null ? ls : Vector3.Scale(_parent.lossyScale, ls);
+        internal Vector3 lossyScale => _parent == null ? ls : Vector3.Scale(_parent.lossyScale, ls);
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 TransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p)
         {
             Vector3 l = lp + lr * Vector3.Scale(ls, p);
             return _parent == null ? l : _parent.TransformPoint(l);
@@ -198,7 +198,7 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class RequireComponent : Attribute { public Type m_Type; public RequireComponent(Type t) { m_Type = t; } }
+    public class RequireComponent : Attribute { internal Type m_Type; public RequireComponent(Type t) { m_Type = t; } }
     public class HideInInspector : Attribute { }
     public class SerializeField : Attribute { }
 }

@@ -18,7 +18,7 @@ namespace UnityEngine
         static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         static Dictionary<FieldInfo, object> statics;
         static int loading;
-        public static int frame;
+        static int frame;
         /// <summary>While set, new GameObjects are prefabs: templates that are never live.</summary>
         public static bool MakingTemplates;
 

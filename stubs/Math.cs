@@ -12,12 +12,9 @@ namespace UnityEngine
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 up => new Vector3(0, 1, 0);
-        public static Vector3 down => new Vector3(0, -1, 0);
         public static Vector3 right => new Vector3(1, 0, 0);
-        public static Vector3 left => new Vector3(-1, 0, 0);
         public static Vector3 forward => new Vector3(0, 0, 1);
-        public static Vector3 back => new Vector3(0, 0, -1);
-        public float sqrMagnitude => x * x + y * y + z * z;
+        internal float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => (float)Math.Sqrt(sqrMagnitude);
         public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -33,10 +30,8 @@ namespace UnityEngine
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
+        internal static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        internal static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta)
         {
             Vector3 d = target - current; float m = d.magnitude;
@@ -62,12 +57,11 @@ namespace UnityEngine
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public override string ToString() => string.Format("({0:F1}, {1:F1})", x, y);
     }
 
     public struct Quaternion
     {
-        public float x, y, z, w;
+        internal float x, y, z, w;
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
         public static Quaternion identity => new Quaternion(0, 0, 0, 1);
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
@@ -81,11 +75,14 @@ namespace UnityEngine
             Vector3 t = Vector3.Cross(u, v) * 2f;
             return v + t * q.w + Vector3.Cross(u, t);
         }
-        public static bool operator ==(Quaternion a, Quaternion b) => Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-        public override bool Equals(object o) => o is Quaternion && this == (Quaternion)o;
+        public override bool Equals(object o)
+        {
+            if (!(o is Quaternion)) return false;
+            var b = (Quaternion)o;
+            return Math.Abs(x * b.x + y * b.y + z * b.z + w * b.w) > 0.999999f;
+        }
         public override int GetHashCode() => w.GetHashCode();
-        public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
+        internal static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             if (axis.sqrMagnitude < 1e-12f) return identity;
@@ -94,7 +91,7 @@ namespace UnityEngine
         }
         public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
-        public Vector3 eulerAngles
+        internal Vector3 eulerAngles
         {
             get
             {
@@ -124,7 +121,8 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI;
+        internal const float PI = (float)Math.PI;
+        public const float Deg2Rad = PI / 180f, Rad2Deg = 180f / PI;
         public static float Abs(float f) => Math.Abs(f);
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Atan(float f) => (float)Math.Atan(f);
@@ -134,12 +132,12 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static float Max(params float[] v) { float m = v[0]; foreach (var f in v) m = Math.Max(m, f); return m; }
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static float Clamp01(float v) => Clamp(v, 0f, 1f);
+        internal static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float MoveTowards(float current, float target, float maxDelta) =>
             Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
         public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2f * t * t * t + 3f * t * t; return to * t + from * (1f - t); }
-        public static float DeltaAngle(float current, float target) { float d = (target - current) % 360f; if (d < 0) d += 360f; return d > 180f ? d - 360f : d; }
+        internal static float DeltaAngle(float current, float target) { float d = (target - current) % 360f; if (d < 0) d += 360f; return d > 180f ? d - 360f : d; }
         public static float SmoothDampAngle(float current, float target, ref float velocity, float smoothTime) =>
             SmoothDamp(current, current + DeltaAngle(current, target), ref velocity, smoothTime);
         public static float SmoothDamp(float current, float target, ref float velocity, float smoothTime)
@@ -156,7 +154,7 @@ namespace UnityEngine
 
     public struct Color
     {
-        public float r, g, b, a;
+        internal float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1, 1, 1);
         public static Color black => new Color(0, 0, 0);
@@ -173,7 +171,7 @@ namespace UnityEngine
 
     public struct Color32
     {
-        public byte r, g, b, a;
+        internal byte r, g, b, a;
         public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
     }
 
@@ -187,21 +185,23 @@ namespace UnityEngine
 
     public struct Rect
     {
-        public float x, y, width, height;
-        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        internal float width, height;
+        public Rect(float x, float y, float width, float height) { this.width = width; this.height = height; }
     }
 
     public struct Ray
     {
-        public Vector3 origin, direction;
+        public Vector3 origin;
+        internal Vector3 direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
     }
 
     public struct Bounds
     {
-        public Vector3 center, size;
+        internal Vector3 center;
+        public Vector3 size;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 min => center - size / 2f;
-        public Vector3 max => center + size / 2f;
+        internal Vector3 min => center - size / 2f;
+        internal Vector3 max => center + size / 2f;
     }
 }

@@ -30,8 +30,8 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center, size = Vector3.one;
-        internal override Bounds Local => new Bounds(center, size);
+        public Vector3 size = Vector3.one;
+        internal override Bounds Local => new Bounds(Vector3.zero, size);
     }
 
     public class MeshCollider : Collider
@@ -44,7 +44,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
         public Transform transform => collider == null ? null : collider.transform;
     }
 
@@ -80,7 +79,7 @@ namespace UnityEngine
                 }
                 if (miss || t0 > t1 || t0 < 0 || t0 > best) continue;
                 best = t0;
-                hit = new RaycastHit { collider = c, point = origin + dir * t0, distance = t0 };
+                hit = new RaycastHit { collider = c, point = origin + dir * t0 };
             }
             return hit.collider != null;
         }

@@ -40,7 +40,7 @@ namespace UnityEngine
         public static int height => 1920;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
     public struct Touch
     {
         public int fingerId;
@@ -55,7 +55,7 @@ namespace UnityEngine
         /// <summary>Called by the start: the touches of the coming frame.</summary>
         public static void SetTouches(params Touch[] t) { touches = t; if (t.Length > 0) mousePosition = t[0].position; }
         internal static void Reset() => touches = new Touch[0];
-        internal static void EndFrame() => touches = touches.Where(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
+        internal static void EndFrame() => touches = touches.Where(t => t.phase != TouchPhase.Ended)
             .Select(t => new Touch { fingerId = t.fingerId, phase = TouchPhase.Stationary, position = t.position }).ToArray();
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
@@ -87,10 +87,9 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
         public Color color = Color.white;
-        public Material(Shader shader) { this.shader = shader; name = shader == null ? "Material" : shader.name; }
-        public Material(Material source) { shader = source.shader; color = source.color; name = source.name + " (Instance)"; }
+        public Material(Shader shader) { name = shader == null ? "Material" : shader.name; }
+        public Material(Material source) { color = source.color; name = source.name + " (Instance)"; }
         public void SetColor(string property, Color value) { if (property == "_Color" || property == "_TintColor") color = value; }
     }
 
@@ -115,8 +114,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh sharedMesh;
-        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+        public Mesh mesh;
     }
 
     public class Renderer : Component
@@ -132,16 +130,16 @@ namespace UnityEngine
         }
     }
     public class MeshRenderer : Renderer { }
-    public class SpriteRenderer : Renderer { public Color color = Color.white; public Sprite sprite; }
+    public class SpriteRenderer : Renderer { public Color color = Color.white; }
     public class LineRenderer : Renderer
     {
         public int sortingOrder;
         public float widthMultiplier = 1f;
-        public Vector3[] positions = new Vector3[2];
+        internal Vector3[] positions = new Vector3[2];
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
     }
 
-    public enum TextureFormat { RGB24, RGBA32 }
+    public enum TextureFormat { RGB24 }
     public class Texture2D : Object
     {
         public int width, height;
@@ -194,8 +192,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite { texture = texture };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite();
     }
 
     public class AudioClip : Object { public AudioClip(string name) { this.name = name; } }
@@ -229,7 +226,7 @@ namespace UnityEngine
                 : System.IO.File.ReadAllLines(File).Select(l => l.Split('\t')).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
         }
         static void Set(string key, string value) { values[key] = value; Save(); }
-        public static void Save() => System.IO.File.WriteAllLines(File, values.Select(kv => kv.Key + "\t" + kv.Value));
+        internal static void Save() => System.IO.File.WriteAllLines(File, values.Select(kv => kv.Key + "\t" + kv.Value));
         public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteAll() { values.Clear(); Save(); }
         public static int GetInt(string key, int defaultValue = 0) { string v; int i; return values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : defaultValue; }
@@ -239,13 +236,13 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Set(key, value.ToString("R", CultureInfo.InvariantCulture));
     }
 
-    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { OSXPlayer, IPhonePlayer, Android }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
     public static class Application
     {
         public static RuntimePlatform platform { get; internal set; }
         public static string version => "1.0";
-        public static int targetFrameRate { get; set; }
+        public static int targetFrameRate { set { } }
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string persistentDataPath
         {
@@ -255,7 +252,7 @@ namespace UnityEngine
     }
 
     public static class Handheld { public static void Vibrate() { } }
-    public enum ShadowQuality { Disable, HardOnly, All }
+    public enum ShadowQuality { Disable, All }
     public static class QualitySettings { public static ShadowQuality shadows { get; set; } }
     public static class SystemInfo
     {
@@ -264,7 +261,7 @@ namespace UnityEngine
     }
     public static class Resources { public static void UnloadUnusedAssets() { } }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, MiddleCenter }
+    public enum TextAnchor { UpperLeft }
     public class GUIStyleState { public Color textColor; }
     public class GUIStyle { public TextAnchor alignment; public int fontSize; public GUIStyleState normal = new GUIStyleState(); }
     public static class GUI
@@ -275,7 +272,7 @@ namespace UnityEngine
     }
     public static class Gizmos
     {
-        public static Color color { get; set; }
+        public static Color color { set { } }
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawCube(Vector3 center, Vector3 size) { }
     }
@@ -292,11 +289,9 @@ namespace UnityEngine
     public class WWW
     {
         readonly System.Threading.ManualResetEventSlim done = new System.Threading.ManualResetEventSlim();
-        public bool isDone => done.IsSet;
         internal bool Wait() => done.Wait(15000);
         public string error;
         public byte[] bytes = new byte[0];
-        public string text => Encoding.UTF8.GetString(bytes);
         public WWW(string url, byte[] postData = null)
         {
             new System.Threading.Thread(() =>

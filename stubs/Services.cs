@@ -1,5 +1,5 @@
 // Stand-ins for outside services that are not rebuilt here: Google Mobile Ads and Unity Ads (a video that
-// loads, shows and ends as a test's own call sets: rewarded by default), Unity IAP (the store answers every
+// loads as a test's own call sets; AdMob's ends rewarded, Unity Ads' as a test sets: finished by default), Unity IAP (the store answers every
 // purchase unpaid; only a test's own call approves one), Unity Analytics (records and prints each event),
 // NativeShare (the share sheet: prints what it was given) and Battlehub's Dispatcher (runs on the main
 // thread at the next frame what any thread hands it).
@@ -12,9 +12,9 @@ using UnityEngine;
 namespace GoogleMobileAds.Api
 {
     public class AdSize { }
-    public class AdFailedToLoadEventArgs : EventArgs { public string Message; }
+    public class AdFailedToLoadEventArgs : EventArgs { }
     public class CustomNativeEventArgs : EventArgs { }
-    public class Reward : EventArgs { public string Type = "coins"; public double Amount = 1; }
+    public class Reward : EventArgs { }
     public class AdRequest
     {
         public const string TestDeviceSimulator = "SIMULATOR";
@@ -24,14 +24,12 @@ namespace GoogleMobileAds.Api
             public AdRequest Build() => new AdRequest();
         }
     }
-    public enum VideoOutcome { Rewarded, Skipped, Failed }
     public class RewardBasedVideoAd
     {
-        /// <summary>Set by a test's own call: whether the network has a video, and how the next one ends.</summary>
+        /// <summary>Set by a test's own call: whether the network has a video.</summary>
         public static bool hasVideo;
-        public static VideoOutcome outcome;
         public static RewardBasedVideoAd Instance { get; private set; }
-        internal static void Reset() { hasVideo = true; outcome = VideoOutcome.Rewarded; Instance = new RewardBasedVideoAd(); }
+        internal static void Reset() { hasVideo = true; Instance = new RewardBasedVideoAd(); }
         bool loaded;
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -41,14 +39,14 @@ namespace GoogleMobileAds.Api
         {
             loaded = hasVideo;
             if (loaded) { if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty); }
-            else if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+            else if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, new AdFailedToLoadEventArgs());
         }
         public void Show()
         {
             if (!loaded) return;
             loaded = false;
-            Debug.Log("[stand-in] AdMob video shown: " + outcome);
-            if (outcome == VideoOutcome.Rewarded && OnAdRewarded != null) OnAdRewarded(this, new Reward());
+            Debug.Log("[stand-in] AdMob video shown");
+            if (OnAdRewarded != null) OnAdRewarded(this, new Reward());
         }
     }
 }
@@ -78,16 +76,15 @@ namespace UnityEngine.Advertisements
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public class ProductDefinition { public string id, storeSpecificId; public ProductType type; }
+    public enum ProductType { Consumable, NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum InitializationFailureReason { }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public class ProductDefinition { public string id, storeSpecificId; }
     public class Product { public ProductDefinition definition; public bool availableToPurchase = true; }
     public class ProductCollection
     {
         internal List<Product> list = new List<Product>();
-        public Product[] all => list.ToArray();
         public Product WithID(string id) => list.FirstOrDefault(p => p.definition.id == id);
     }
     public class PurchaseEventArgs { public Product purchasedProduct { get; internal set; } }
@@ -109,7 +106,7 @@ namespace UnityEngine.Purchasing
         public static ConfigurationBuilder Instance(StandardPurchasingModule module) => new ConfigurationBuilder();
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.list.Add(new Product { definition = new ProductDefinition { id = id, storeSpecificId = id, type = type } });
+            products.list.Add(new Product { definition = new ProductDefinition { id = id, storeSpecificId = id } });
             return this;
         }
     }
