@@ -1,8 +1,8 @@
 // Stand-ins for outside services that are not rebuilt here: Google Mobile Ads and Unity Ads (a video that
-// loads as a test's own call sets; AdMob's ends rewarded, Unity Ads' as a test sets: finished by default), Unity IAP (the store answers every
-// purchase unpaid; only a test's own call approves one), Unity Analytics (records and prints each event),
-// NativeShare (the share sheet: prints what it was given) and Battlehub's Dispatcher (runs on the main
-// thread at the next frame what any thread hands it).
+// loads as a test's own call sets; AdMob's ends rewarded, Unity Ads' as a test sets: finished by default),
+// Unity IAP (the store answers every purchase unpaid; only a test's own call approves one), Unity Analytics
+// (records and prints each event), NativeShare (the share sheet: prints what it was given) and Battlehub's
+// Dispatcher (runs on the main thread at the next frame what any thread hands it).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
