@@ -7,7 +7,7 @@ using static Session;
 
 public class MenuTests
 {
-    static bool Unlocked(string level) => GameObject.Find(level).transform.GetChild(0).gameObject.activeSelf;
+    internal static bool Unlocked(string level) => GameObject.Find(level).transform.GetChild(0).gameObject.activeSelf;
     static void TapLevel(Game game, string level)
     {
         var p = game.OnScreen(GameObject.Find(level).transform);

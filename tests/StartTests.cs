@@ -33,6 +33,6 @@ public class StartTests
         for (int i = 0; i < 3; i++) game.Do("swipe up");
         game.Do("click Next");
         game.Do("click Exit");
-        Assert.True(GameObject.Find("Level1").transform.GetChild(0).gameObject.activeSelf);
+        Assert.True(MenuTests.Unlocked("Level1"));
     }
 }
