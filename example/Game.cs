@@ -186,7 +186,7 @@ public partial class Game
         Btn("FreeCoin", admob.bonus.transform, admob.BuyCoin);
         var quotes = Go("Quote", main.transform, typeof(RectTransform), typeof(Text)).AddComponent<Quotes>();
         quotes.quote = quotes.GetComponent<Text>();
-        quotes.quotes = new[] { "This isn't your typical puzzle." };
+        quotes.quotes = new string[0];
 
         // Character carousel, with the store beside it
         var list = Ui("PlayerList", canvas);

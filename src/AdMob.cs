@@ -93,6 +93,12 @@ public class AdMob : MonoBehaviour
         LoadAd();
     }
 
+    void OnDestroy()
+    {
+        // The ad client outlives this object, so its reward must not reach it once destroyed.
+        RewardBasedVideoAd.Instance.OnAdRewarded -= _AdmobRewarded;
+    }
+
     public void ShowSpecialOffer()
     {
         if (PlayerPrefs.GetInt(MailFeedback.SEND_MAIL_KEY) != 0)

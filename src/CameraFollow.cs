@@ -146,18 +146,19 @@ public class CameraFollow : MonoBehaviour
     }
     IEnumerator _DoShark(Transform obj, float amplitude, float time)
     {
-        Vector3 trs = obj.transform.position;
+        // Kept in the parent's space, so the camera stays with its rig while the rig moves.
+        Vector3 trs = obj.transform.localPosition;
         while (time > 0)
         {
             // time drains at twice real time, so time = 1 lasts about 0.5 s.
             time -= Time.deltaTime * 2;
             var offset = Random.Range(-amplitude, amplitude);
             // The same random offset is applied to x and y, so the shake moves diagonally.
-            obj.transform.position = new Vector3(trs.x + offset, trs.y + offset, trs.z);
+            obj.transform.localPosition = new Vector3(trs.x + offset, trs.y + offset, trs.z);
             yield return null;
         }
         // The position is restored afterward so the shake leaves no drift.
-        obj.transform.position = trs;
+        obj.transform.localPosition = trs;
     }
     void _LookAt(Transform trans, Vector3 newDirection)
     {

@@ -8,9 +8,9 @@ using UnityEngine.EventSystems;
 public class CameraRotation : MonoBehaviour
 {
     /// <summary>
-    /// Screen width at construction time; a drag across this many pixels rotates 90°.
+    /// Screen width, read in Awake; a drag across this many pixels rotates 90°.
     /// </summary>
-    public float limitDrag = Screen.width;
+    public float limitDrag;
     public float rotationSpeed = 20;
     /// <summary>
     /// Static, so PlayerControl and CameraFollow can read it to suspend their own input while
@@ -23,6 +23,10 @@ public class CameraRotation : MonoBehaviour
     float _rotationY;
     Vector2 _initMouse;
     GameObject _pointer;
+    void Awake()
+    {
+        limitDrag = Screen.width;
+    }
     public void StartRotation(GameObject pointer)
     {
         _pointer = pointer;

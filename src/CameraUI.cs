@@ -71,7 +71,7 @@ public class CameraUI : MonoBehaviour
             notClick = false;
         }
 
-        if (Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Moved && !UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject())
+        if ((Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Moved) && !UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject())
         {
             /////////MOVING APP OBJECT
             Vector2 cameraMovement = Input.GetTouch(0).position - (Vector2)_firstTouch;

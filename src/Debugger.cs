@@ -21,7 +21,8 @@ public class Debugger : MonoBehaviour
 
     private void _ApplyVisible()
     {
-        _debugLog.enabled = EnableUI;
+        if (_debugLog != null)
+            _debugLog.enabled = EnableUI;
     }
 
     string _VisibleLog
@@ -70,8 +71,7 @@ public class Debugger : MonoBehaviour
     {
         get
         {
-            // Once any Debugger is destroyed the flag stays set for the rest of the run, so
-            // Instance returns null from then on.
+            // Once the application quits the flag stays set, so Instance returns null from then on.
             if (applicationIsQuitting)
             {
                 Debug.LogWarning("[Singleton] Instance '" + typeof(Debugger) +
@@ -99,8 +99,7 @@ public class Debugger : MonoBehaviour
                     if (_instance == null)
                     {
                         // If no Debugger exists, one is created with no Text. _debugLog stays
-                        // null, so ShowLog does nothing on it, and _ApplyVisible in its Start
-                        // throws.
+                        // null, so ShowLog and _ApplyVisible do nothing on it.
                         GameObject singleton = new GameObject();
                         _instance = singleton.AddComponent<Debugger>();
                         singleton.name = "(singleton) " + typeof(Debugger).ToString();
@@ -132,7 +131,7 @@ public class Debugger : MonoBehaviour
     ///   even after stopping playing the Application. Really bad!
     /// So, this was made to be sure we're not creating that buggy ghost object.
     /// </summary>
-    public void OnDestroy()
+    public void OnApplicationQuit()
     {
         applicationIsQuitting = true;
     }

@@ -213,7 +213,7 @@ public class LevelManager : MonoBehaviour {
         webRequest.Method = "HEAD";
 
         try {
-            webRequest.GetResponse();
+            webRequest.GetResponse().Close();
         } catch {
             result = false; // Any exception will returns false.
         }
@@ -245,7 +245,8 @@ public class LevelManager : MonoBehaviour {
     }
 
     public void DeleteData() {
-        File.Delete(pathLOCAL);
+        foreach (var file in _GetNamesFileData())
+            File.Delete(pathLOCAL + file);
     }
 
     public void InitWorldDownLoad() {

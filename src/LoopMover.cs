@@ -14,6 +14,7 @@ public class LoopMover : MonoBehaviour
 	protected Vector3 _resetPoint;
 	protected Vector3 _target;
 	protected TurnTrigger _turnTrigger;
+	bool _isGliding = false;
 
 	public virtual void Start ()
 	{
@@ -50,9 +51,12 @@ public class LoopMover : MonoBehaviour
 
 	void Reset ()
 	{		
-		// Clearing countThread drops glides stopped here, which never reach DestroyThread.
-		Swarm.Instance.countThread = 0;
 		StopAllCoroutines ();
+		// Releases only the glide stopped here, which never reaches DestroyThread.
+		if (_isGliding) {
+			_isGliding = false;
+			Swarm.Instance.DestroyThread ();
+		}
 		transform.position = _resetPoint;
 	}
 
@@ -81,6 +85,7 @@ public class LoopMover : MonoBehaviour
 		// target is reached.
 		PlayerState.isLockController = true;
 		Swarm.Instance.RegisterThread ();
+		_isGliding = true;
 		var dir = (b - a.position).normalized;
 
 		// t is the distance per frame, e.g. 15 × 1/60 = 0.25 at 60 fps.
@@ -88,6 +93,7 @@ public class LoopMover : MonoBehaviour
 			a.position = Vector3.MoveTowards (a.position, b, t);
 			yield return null;
 		}
+		_isGliding = false;
 		Swarm.Instance.DestroyThread ();
 	}
 

@@ -17,6 +17,7 @@ public class MailFeedback : MonoBehaviour
 
     string BASE_URL = "https://docs.google.com/forms/d/e/YOUR_FORM_ID/formResponse";
     public static readonly string SEND_MAIL_KEY = "sendmail";
+    static readonly string ENTER_MORE = "Please enter more than 20 characters!";
 
     private void OnEnable()
     {
@@ -51,12 +52,14 @@ public class MailFeedback : MonoBehaviour
     public void Send()
     {
         string messContent = message.text;
-        if (messContent.Length < 20)
+        // The warning shown in the field is not the player's text, so it is never sent.
+        if (messContent.Length < 20 || messContent == ENTER_MORE)
         {
-            message.text = "Please enter more than 20 characters!";
+            message.text = ENTER_MORE;
         }
         else
         {
+            sendButton.interactable = false;
             messageText = message.text;
             deviceName = SystemInfo.deviceModel;
             osVersion = SystemInfo.operatingSystem;
@@ -87,6 +90,7 @@ public class MailFeedback : MonoBehaviour
         else
         {
             this.message.text = www.error;
+            sendButton.interactable = true;
         }
 
     }

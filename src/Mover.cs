@@ -24,6 +24,7 @@ public class Mover : MonoBehaviour {
     [HideInInspector]
     public bool _isMovedSaveMe = false;
     protected bool _isMoved = false;
+    bool _isGliding = false;
 
     public Direction direction;
     public float boxSize;
@@ -64,10 +65,9 @@ public class Mover : MonoBehaviour {
         _countMove = 0;
         _startPosition = _resetPoint;
 
+        // A glide stopped here hands its count on to the new one (see SmoothMove), so the other
+        // movers reset by the same message keep theirs.
         StopAllCoroutines();
-        // Forces the shared count to zero because StopAllCoroutines skipped the DestroyThread
-        // calls of any interrupted moves.
-        Swarm.Instance.countThread = 0;
         StartCoroutine(SmoothMove(transform, _startPosition, Time.fixedDeltaTime * speedMove));
     }
 
@@ -165,15 +165,17 @@ public class Mover : MonoBehaviour {
             }
         }
 
-        // Stopping the earlier glide leaves its count registered, so the shared counter can stay
-        // high until a Reset.
+        // Stopping the earlier glide leaves its count registered for the next glide to release.
         StopAllCoroutines();
         StartCoroutine(SmoothMove(transform, _startPosition, Time.fixedDeltaTime * speedMove));
     }
 
     protected IEnumerator SmoothMove(Transform a, Vector3 b, float t)
     {
-        Swarm.Instance.RegisterThread();
+        // A glide stopped before its end never reached DestroyThread, so its count passes to this one.
+        if (!_isGliding)
+            Swarm.Instance.RegisterThread();
+        _isGliding = true;
         Vector3 dir = (b - a.localPosition).normalized;
         // Stops within 0.05 units without snapping, so small offsets can build up over many turns.
         while (Vector3.Distance(a.localPosition, b) > 0.05f)
@@ -183,6 +185,7 @@ public class Mover : MonoBehaviour {
             a.localPosition = Vector3.MoveTowards(a.localPosition, b, t);
             yield return null;
         }
+        _isGliding = false;
         Swarm.Instance.DestroyThread();
     }
 

@@ -74,7 +74,8 @@ public class Quotes : MonoBehaviour
 "If you truly loved yourself, you could never hurt another.",
 "The way is not in the sky. The way is in the heart. "
     };
-    void Start()
+    // Awake, as OnEnable runs before Start and needs the quotes.
+    void Awake()
     {
         quotes = null;
         quotes = _data;

@@ -28,7 +28,7 @@ public class Scrollview3D : MonoBehaviour
 
     /// <summary>
     /// Centres the panel on the button whose world and level names match the saved level. Nothing
-    /// moves if no level data was loaded.
+    /// moves if no level data was loaded or no button matches it.
     /// </summary>
     public void SetPosition()
     {
@@ -47,6 +47,10 @@ public class Scrollview3D : MonoBehaviour
                 selectedLevel = levelButton[i].transform;
             }
 
+        }
+        if (selectedLevel == null)
+        {
+            return;
         }
         // Adding the parent's offset and the button's own offset gives the panel position that
         // brings that button to center.

@@ -21,10 +21,13 @@ public class SnapshotShare : MonoBehaviour
     public GameObject captureInGame;
 
     private Thread _background;
-    private int width = Screen.width;
-    private int height = Screen.height;
+    private int width;
+    private int height;
     void Start()
     {
+        // The screen's size can only be read once the component is built, not in a field initializer.
+        width = Screen.width;
+        height = Screen.height;
         mainCamera = Camera.main.GetComponent<Camera>();
         screenshot = new Texture2D(width, width, TextureFormat.RGB24, false);
     }
@@ -77,7 +80,8 @@ public class SnapshotShare : MonoBehaviour
     private IEnumerator CaptureScreen()
     {
         yield return new WaitForEndOfFrame();
-        screenshot.ReadPixels(new Rect(0, (height - width), width, height), 0, 0);
+        // The top square of the screen, as wide as it is tall, fills the square texture.
+        screenshot.ReadPixels(new Rect(0, (height - width), width, width), 0, 0);
         StopCoroutine(CaptureScreen());
     }
 

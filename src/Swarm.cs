@@ -141,8 +141,7 @@ public class Swarm : MonoBehaviour
 
     #region thread safe singleton pattern implementation
     /// <summary>
-    /// Set by any Swarm's OnDestroy, so after one instance is destroyed the accessor returns null
-    /// until the domain reloads.
+    /// Set when the application quits, so the accessor then returns null until the domain reloads.
     /// </summary>
     static bool applicationIsQuitting = false;
     private static object _lock = new object();
@@ -199,7 +198,7 @@ public class Swarm : MonoBehaviour
             }
         }
     }
-    public void OnDestroy()
+    public void OnApplicationQuit()
     {
         applicationIsQuitting = true;
     }

@@ -66,7 +66,13 @@ namespace UnityEngine
         public void SetActive(bool value) { if (_active == value) return; _active = value; Engine.Refresh(this); }
         internal Component Attach(Type type)
         {
-            var c = (Component)Activator.CreateInstance(type, true);
+            // The constructor runs on the new object; an exception in it is logged and the object is kept as it
+            // stands, as the engine does.
+            var c = (Component)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+            Engine.building = true;
+            try { type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(c, null); }
+            catch (TargetInvocationException e) { Debug.LogError("Building " + type.Name + ": " + e.InnerException.Message); }
+            finally { Engine.building = false; }
             c.gameObject = this;
             comps.Add(c);
             return c;

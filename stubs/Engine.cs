@@ -22,6 +22,13 @@ namespace UnityEngine
         /// <summary>While set, new GameObjects are prefabs: templates that are never live.</summary>
         public static bool MakingTemplates;
 
+        internal static bool building;
+        internal static int NotBuilding(string name, int value)
+        {
+            if (building) throw new UnityException(name + " cannot be read while a component is being built: read it in Awake or Start");
+            return value;
+        }
+
         internal static IEnumerable<GameObject> Live() => scene.Where(g => !g.destroyed).ToList();
 
         /// <summary>Starts a new play session: no object left, the game's static fields as they were at load.</summary>

@@ -185,8 +185,8 @@ namespace UnityEngine
 
     public struct Rect
     {
-        internal float width, height;
-        public Rect(float x, float y, float width, float height) { this.width = width; this.height = height; }
+        internal float x, y, width, height;
+        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
     }
 
     public struct Ray

@@ -34,10 +34,11 @@ namespace UnityEngine
         public static float time { get; internal set; }
     }
 
+    /// <summary>The screen's size, which the engine does not give while a component is being built.</summary>
     public static class Screen
     {
-        public static int width => 1080;
-        public static int height => 1920;
+        public static int width => Engine.NotBuilding("Screen.width", 1080);
+        public static int height => Engine.NotBuilding("Screen.height", 1920);
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended }
@@ -149,11 +150,18 @@ namespace UnityEngine
             this.width = width; this.height = height; pixels = new Color32[width * height];
             for (int i = 0; i < pixels.Length; i++) pixels[i] = new Color32(205, 205, 205, 255);
         }
-        /// <summary>Reads the screen, which is blank here: nothing is drawn.</summary>
+        /// <summary>Reads the screen, which is blank here: nothing is drawn. A region that leaves the screen or
+        /// does not fit the texture is not read, and an error is logged.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
-            for (int y = destY; y < Math.Min(height, destY + (int)source.height); y++)
-                for (int x = destX; x < Math.Min(width, destX + (int)source.width); x++)
+            if (source.x < 0 || source.y < 0 || source.x + source.width > Screen.width || source.y + source.height > Screen.height
+                || destX + source.width > width || destY + source.height > height)
+            {
+                Debug.LogError("ReadPixels: the region is out of bounds");
+                return;
+            }
+            for (int y = destY; y < destY + (int)source.height; y++)
+                for (int x = destX; x < destX + (int)source.width; x++)
                     pixels[y * width + x] = new Color32(0, 0, 0, 255);
         }
         public void Apply() { }

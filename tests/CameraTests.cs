@@ -81,6 +81,8 @@ public class CameraTests
         Assert.False(System.IO.File.Exists(System.IO.Path.Combine(DataFolder, Inventory.SAVE_FILENAME)));
         for (int i = 1; i <= 6; i++) Debugger.Instance.ShowLog("line " + i);
         Assert.Equal("\nline 2\nline 3\nline 4\nline 5\nline 6", Text("Debugger").Replace("\r", ""));
+        Object.DestroyImmediate(One<Debugger>().gameObject);
+        Assert.Empty(Errors(() => { Debugger.Instance.ShowLog("line 7"); Engine.Frame(); }));
         Assert.Matches(@"ms \(\d+ fps\)", GUI.labels.Single());
     }
 

@@ -13,7 +13,11 @@ public class DownloadTests
         game.Do("click Capture");
         Assert.True(Active("CaptureInGame"));
         Assert.NotNull(GameObject.Find("CaptureFrame").GetComponent<UnityEngine.UI.Image>().sprite);
-        using (var png = new System.Drawing.Bitmap(SnapshotShare.FilePath)) Assert.Equal(Screen.width, png.Width);
+        using (var png = new System.Drawing.Bitmap(SnapshotShare.FilePath))
+        {
+            Assert.Equal(Screen.width, png.Width);
+            Assert.Equal(0, png.GetPixel(0, 0).G);
+        }
         game.Do("click ShareCapture");
         Assert.Equal(SnapshotShare.FilePath, NativeShare.shared.Last());
         Assert.False(Active("CaptureInGame"));
@@ -39,6 +43,8 @@ public class DownloadTests
         Engine.Frames(1);
         Assert.Equal("w2", LevelManager.Instance.worldName);
         Assert.NotNull(LevelManager.Instance.data);
+        LevelManager.Instance.DeleteData();
+        Assert.Empty(Directory.GetFiles(DataFolder, "*.cr"));
     }
 
     [Fact]

@@ -30,6 +30,8 @@ public class MenuTests
         game.Do("click BackListLevel");
         Assert.True(Active("Main"));
         Assert.False(Active("ListLevel"));
+        FileData.SaveFile(new LevelData { worldName = "w9", levelName = "0" }, LevelManager.FILE_DATA_LEVEL_NAME);
+        Assert.Empty(Errors(() => game.Do("click WorldMap")));
     }
 
     [Fact]
@@ -102,6 +104,9 @@ public class MenuTests
         game.Do("type Message too short");
         game.Do("click Send");
         Assert.Equal("Please enter more than 20 characters!", Text("Message"));
+        game.Do("click Send");
+        Assert.Equal("Please enter more than 20 characters!", Text("Message"));
+        Assert.Equal(0, PlayerPrefs.GetInt(CoinTable.COIN_KEY));
         string text = "Rolling the cube is fun " + System.Guid.NewGuid();
         game.Do("type Message " + text);
         game.Do("click Send");

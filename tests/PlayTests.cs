@@ -54,6 +54,11 @@ public class PlayTests
         Near(mover, PlainMover.position);
         game.Do("swipe up");
         Near(new Vector3(-0.5f, 2, 1), game.Cube());
+        game = Level(1);
+        game.Do("swipe down");
+        game.Do("swipe down");
+        game.Do("click Retry");
+        Assert.Equal(0, Swarm.Instance.countThread);
     }
 
     [Fact]
@@ -86,8 +91,10 @@ public class PlayTests
         Assert.Empty(game.player.GetComponent<Inventory>().item);
         Near(gate + 3 * Vector3.up, Gate("key").transform.position);
         var lift = Gate("").transform.position;
-        game.Do("swipe right");
+        game.Swipe("right");
+        game.Do("hold RotateRight 1");
         Near(lift + 3 * Vector3.up, Gate("").transform.position);
+        Near(new Vector3(0, 10, 10), Camera.main.transform.localPosition);
     }
 
     [Fact]

@@ -22,6 +22,15 @@ public static class Session
         GameObject.Find(name).GetComponent<Text>()?.text ?? GameObject.Find(name).GetComponent<InputField>().text;
     public static bool Active(string name) => GameObject.Find(name) != null;
     public static T One<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+    /// <summary>The errors the game logged (an exception in a message among them) while the action ran.</summary>
+    public static string[] Errors(Action action)
+    {
+        var console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try { action(); } finally { Console.SetOut(console); }
+        return log.ToString().Split('\n').Where(l => l.StartsWith("Error")).ToArray();
+    }
 }
 
 public static class Play
