@@ -42,8 +42,8 @@ public class Inventory : MonoBehaviour
 			}		
 		} while (true);
 			
-		// Both fields share one list until SaveItem makes a copy.
-		_itemPast = item;
+		// A copy, so later pickups and uses leave the checkpoint unchanged.
+		_itemPast = new List<string> (item);
 		UIManager.instance.ShowInventory (item);
 	}
 

@@ -263,10 +263,11 @@ public class LevelManager : MonoBehaviour {
             {
                 for (int i = 0; i < _namesFile.Count; i++)
                 {
+                    AssetBundle _assetBundle = null;
                     try
                     {
-                        AssetBundle _assetBundle = AssetBundle.LoadFromFile(Path.Combine(pathLOCAL, _namesFile[i]));
-                        if (_assetBundle == null) break;
+                        _assetBundle = AssetBundle.LoadFromFile(Path.Combine(pathLOCAL, _namesFile[i]));
+                        if (_assetBundle == null) continue;
                         UnityEngine.Object[] _objs = _assetBundle.LoadAllAssets();
                         World _world = new World()
                         {
@@ -284,6 +285,7 @@ public class LevelManager : MonoBehaviour {
                     catch (System.Exception ex)
                     {
                         Debugger.Instance.ShowLog(ex.ToString());
+                        if (_assetBundle != null) _assetBundle.Unload(false);
                     }
                 }
             }

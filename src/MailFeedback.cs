@@ -92,6 +92,7 @@ public class MailFeedback : MonoBehaviour
             this.message.text = www.error;
             sendButton.interactable = true;
         }
+        www.Dispose();
 
     }
 

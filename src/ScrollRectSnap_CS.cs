@@ -250,7 +250,7 @@ public class ScrollRectSnap_CS : MonoBehaviour
 
         if (touch.phase == TouchPhase.Began)
         {
-            if (!EventSystem.current.IsPointerOverGameObject())
+            if (!EventSystem.current.IsPointerOverGameObject(touch.fingerId))
             {
                 current_position = objectMove.localPosition;
                 _firstTouch = Input.mousePosition; // Save the first position of the finger
@@ -263,7 +263,7 @@ public class ScrollRectSnap_CS : MonoBehaviour
         {
             if (touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary)
             {
-                if (!EventSystem.current.IsPointerOverGameObject())
+                if (!EventSystem.current.IsPointerOverGameObject(touch.fingerId))
                 {
                     Vector2 deltaInput = Input.mousePosition - _firstTouch; // Convert the vectors to vec2 | First Touch - PosBefornPlus
                     Vector3 target = current_position + Vector3.right * deltaInput.x * Time.fixedDeltaTime * speed;
@@ -370,22 +370,18 @@ public class ScrollRectSnap_CS : MonoBehaviour
 
 
     /// <summary>
-    /// Index 0 is never written to the file, so choosing the first character keeps whatever
-    /// selection was saved before.
+    /// With no file yet a new one is written; a file that fails to load is left as it is.
     /// </summary>
     public void SaveCharacterSelected()
     {
-        if (selectedCharacterID == 0)
-            return;
-
         CharactersData charactersData = new CharactersData();
         try
         {
-             charactersData = FileData.LoadFile<CharactersData>(CHARACTERS_FILE);
+             charactersData = FileData.LoadFile<CharactersData>(CHARACTERS_FILE) ?? charactersData;
         }
         catch (Exception)
         {
-
+            return;
         }
 
         charactersData.characterSelected = selectedCharacterID;

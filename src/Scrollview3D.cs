@@ -154,6 +154,7 @@ public class Scrollview3D : MonoBehaviour
     {
         if (Input.touchCount > 1)
         {
+            dragging = false;
             return;
         }
 
@@ -189,7 +190,7 @@ public class Scrollview3D : MonoBehaviour
             }
         }
 
-        if (touch.phase == TouchPhase.Ended)
+        if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
         {
             dragging = false;
         }

@@ -89,12 +89,12 @@ public class UnityAds : MonoBehaviour {
 
     public bool IsReady
     {
-        get { return Advertisement.IsReady(); }
+        get { return Advertisement.IsReady("rewardedVideo"); }
     }
 
     public void ShowVideoAd()
     {      
-        if (Advertisement.IsReady())
+        if (Advertisement.IsReady("rewardedVideo"))
         {
             Advertisement.Show("rewardedVideo",options);
         }       

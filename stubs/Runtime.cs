@@ -41,7 +41,7 @@ namespace UnityEngine
         public static int height => Engine.NotBuilding("Screen.height", 1920);
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended }
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
         public int fingerId;
@@ -298,6 +298,7 @@ namespace UnityEngine
     {
         readonly System.Threading.ManualResetEventSlim done = new System.Threading.ManualResetEventSlim();
         internal bool Wait() => done.Wait(15000);
+        public void Dispose() => done.Dispose();
         public string error;
         public byte[] bytes = new byte[0];
         public WWW(string url, byte[] postData = null)
@@ -350,6 +351,7 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current { get; } = new EventSystem();
         public bool IsPointerOverGameObject() => false;
+        public bool IsPointerOverGameObject(int pointerId) => false;
     }
 }
 

@@ -65,7 +65,7 @@ namespace UnityEngine.Advertisements
         public static bool isSupported => true;
         public static bool testMode => true;
         public static void Initialize(string gameId) => isInitialized = true;
-        public static bool IsReady() => isInitialized && ready;
+        public static bool IsReady(string placementId) => isInitialized && ready;
         public static void Show(string placementId, ShowOptions options)
         {
             Debug.Log("[stand-in] Unity Ads video shown: " + result);
