@@ -18,6 +18,8 @@ public class MailFeedback : MonoBehaviour
     string BASE_URL = "https://docs.google.com/forms/d/e/YOUR_FORM_ID/formResponse";
     public static readonly string SEND_MAIL_KEY = "sendmail";
     static readonly string ENTER_MORE = "Please enter more than 20 characters!";
+    // The last text this script showed in the field in place of the player's; it is never sent.
+    string _notice;
 
     private void OnEnable()
     {
@@ -52,10 +54,9 @@ public class MailFeedback : MonoBehaviour
     public void Send()
     {
         string messContent = message.text;
-        // The warning shown in the field is not the player's text, so it is never sent.
-        if (messContent.Length < 20 || messContent == ENTER_MORE)
+        if (messContent.Length < 20 || messContent == _notice)
         {
-            message.text = ENTER_MORE;
+            message.text = _notice = ENTER_MORE;
         }
         else
         {
@@ -89,7 +90,7 @@ public class MailFeedback : MonoBehaviour
         }
         else
         {
-            this.message.text = www.error;
+            this.message.text = _notice = www.error;
             sendButton.interactable = true;
         }
         www.Dispose();

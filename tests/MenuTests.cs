@@ -140,5 +140,7 @@ public class MenuTests
         Assert.NotEqual("Thank you very much! ^^", Text("Message"));
         Assert.NotEqual("This message cannot be sent now", Text("Message"));
         Assert.Equal(0, PlayerPrefs.GetInt(CoinTable.COIN_KEY));
+        game.Do("click Send");
+        Assert.Equal(0, PlayerPrefs.GetInt(CoinTable.COIN_KEY));
     }
 }
