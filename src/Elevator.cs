@@ -56,7 +56,6 @@ public class Elevator : Mover
 
 	private IEnumerator _Oscillate (float time, float height)
 	{
-		Vector3 veloc = Vector3.zero;
 		float angle = 0;
 		float currTime = 1.0f;
 
@@ -99,8 +98,5 @@ public class Elevator : Mover
 		Object.Destroy (box);
 		Object.Destroy (col);
 		Object.Destroy (mesh);
-		box = null;
-		col = null;
-		mesh = null;
 	}
 }

@@ -82,7 +82,6 @@ public class LevelManager : MonoBehaviour {
     public void Init(int index) { // Create gameobject Level.
         levelName = index.ToString();
         if (index >= levels.Count) {
-            index = 0;
             Swarm.Instance.level = 0;
             return;
         }

@@ -86,7 +86,6 @@ public class LoopMover : MonoBehaviour
 		PlayerState.isLockController = true;
 		Swarm.Instance.RegisterThread ();
 		_isGliding = true;
-		var dir = (b - a.position).normalized;
 
 		// t is the distance per frame, e.g. 15 × 1/60 = 0.25 at 60 fps.
 		while (Vector3.Distance (a.position, b) >= 0.05) {

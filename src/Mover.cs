@@ -176,7 +176,6 @@ public class Mover : MonoBehaviour {
         if (!_isGliding)
             Swarm.Instance.RegisterThread();
         _isGliding = true;
-        Vector3 dir = (b - a.localPosition).normalized;
         // Stops within 0.05 units without snapping, so small offsets can build up over many turns.
         while (Vector3.Distance(a.localPosition, b) > 0.05f)
         {

@@ -300,7 +300,7 @@ public class PlayerState : MonoBehaviour {
 	public void ChangeSkin() {
 		GameObject _skinFake = transform.GetChild(1).gameObject;
 		GameObject _skin = _scroll.bttn[ScrollRectSnap_CS.selectedCharacterID].character;
-		GameObject _newSkin = Instantiate(_skin, _skinFake.transform.position, _skin.transform.rotation) as GameObject;
+		GameObject _newSkin = Instantiate(_skin, _skinFake.transform.position, _skin.transform.rotation);
 		_newSkin.transform.SetParent(this.transform);
 		_newSkin.transform.eulerAngles = Vector3.zero;
 		_newSkin.transform.localPosition = Vector3.zero;

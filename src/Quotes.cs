@@ -77,7 +77,6 @@ public class Quotes : MonoBehaviour
     // Awake, as OnEnable runs before Start and needs the quotes.
     void Awake()
     {
-        quotes = null;
         quotes = _data;
     }
     private void OnEnable()

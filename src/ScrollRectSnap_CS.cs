@@ -126,7 +126,7 @@ public class ScrollRectSnap_CS : MonoBehaviour
         {
             item[i].character.gameObject.GetComponent<RectTransform>().localPosition = new Vector3(center.localPosition.x + (i * itemDistance), center.localPosition.y, center.localPosition.z);
 
-            GameObject bar = Instantiate(item[i].character, Vector3.zero, transform.rotation) as GameObject;
+            GameObject bar = Instantiate(item[i].character, Vector3.zero, transform.rotation);
             bar.GetComponent<RectTransform>().SetParent(item[i].character.transform);
             bar.GetComponent<RectTransform>().localPosition = Vector3.zero;
             bar.GetComponent<RectTransform>().localScale = new Vector3(1.2f, 1.2f, 1.2f);

@@ -87,11 +87,7 @@ public class SnapshotShare : MonoBehaviour
 
     public Sprite LoadSprite(float PixelsPerUnit, Texture2D texture2d)
     {
-        var newSprite = new Sprite();
-
-        Texture2D SpriteTexture = texture2d;
-        newSprite = Sprite.Create(SpriteTexture, new Rect(0, 0, texture2d.width, texture2d.height), new Vector2(0, 0), PixelsPerUnit);
-        return newSprite;
+        return Sprite.Create(texture2d, new Rect(0, 0, texture2d.width, texture2d.height), new Vector2(0, 0), PixelsPerUnit);
     }
 
     public void ShowCapture(bool isInGame = false)
