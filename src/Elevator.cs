@@ -86,7 +86,7 @@ public class Elevator : Mover
 		var child = new GameObject (name);
 		child.transform.parent = this.transform;
 		child.transform.localPosition = Vector3.zero;
-		child.transform.localRotation = Quaternion.Euler (Vector3.zero);
+		child.transform.localRotation = Quaternion.identity;
 		var childBox = child.AddComponent<MeshRenderer> ();
 		var childMesh = child.AddComponent<MeshFilter> ();
 		var childCol = child.AddComponent<MeshCollider> ();

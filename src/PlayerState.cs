@@ -310,7 +310,7 @@ public class PlayerState : MonoBehaviour {
 
 	protected void OnDrawGizmos() {
 		Gizmos.color = Color.red;
-		Gizmos.DrawCube(_pointSaveMe, new Vector3(1f, 1f, 1f));
+		Gizmos.DrawCube(_pointSaveMe, Vector3.one);
 	}
 
 	

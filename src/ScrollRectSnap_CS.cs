@@ -163,7 +163,7 @@ public class ScrollRectSnap_CS : MonoBehaviour
             else
             {
                 bttn[a].character.GetComponent<RectTransform>().localEulerAngles = new Vector3(-45, -45, 0);
-                bttn[a].character.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
+                bttn[a].character.GetComponent<RectTransform>().localScale = Vector3.one;
             }
         }
 

@@ -87,7 +87,7 @@ public class SnapshotShare : MonoBehaviour
 
     public Sprite LoadSprite(float PixelsPerUnit, Texture2D texture2d)
     {
-        return Sprite.Create(texture2d, new Rect(0, 0, texture2d.width, texture2d.height), new Vector2(0, 0), PixelsPerUnit);
+        return Sprite.Create(texture2d, new Rect(0, 0, texture2d.width, texture2d.height), Vector2.zero, PixelsPerUnit);
     }
 
     public void ShowCapture(bool isInGame = false)

@@ -238,7 +238,7 @@ public class UIManager : MonoBehaviour
             go.GetComponent<ItemWorldDownLoad>().SetWorld(namesWorld[i]);
             // Setting parent keeps world scale, so local scale is forced back to 1 afterwards.
             go.transform.parent = contentWorld;
-            go.transform.localScale = new Vector3(1, 1, 1);
+            go.transform.localScale = Vector3.one;
         }
     }
 
@@ -255,7 +255,7 @@ public class UIManager : MonoBehaviour
         {
             GameObject go = Instantiate(itemInventory);
             go.transform.parent = contentInventory;
-            go.transform.localScale = new Vector3(1, 1, 1);
+            go.transform.localScale = Vector3.one;
         }
     }
 
