@@ -26,10 +26,9 @@ public class PlayerControl : MonoBehaviour
     bool _isFalling = false;
     Vector3 _pointSaveMe;
     /// <summary>
-    /// r1, r3, r4, r5 are side probes (right, forward, back, left) and r2 is the downward probe
-    /// used as the floor.
+    /// The side probes and the downward probe, which is used as the floor.
     /// </summary>
-    RaycastHit r1, r2, r3, r4, r5;
+    RaycastHit _hitRight, _hitDown, _hitForward, _hitBack, _hitLeft;
 
     bool _isFixAngle;
     bool _isEndTurn;
@@ -61,22 +60,22 @@ public class PlayerControl : MonoBehaviour
         var length_ray = 1000f;
         // Side rays only reach one cube length, so they detect blocking neighbours, not distant
         // walls.
-        Physics.Raycast(rayR, Vector3.right, out r1, cube_size);
-        Physics.Raycast(rayD, -Vector3.up, out r2, length_ray);
-        Physics.Raycast(rayF, Vector3.forward, out r3, cube_size);
-        Physics.Raycast(rayB, -Vector3.forward, out r4, cube_size);
-        Physics.Raycast(rayL, -Vector3.right, out r5, cube_size);
+        Physics.Raycast(rayR, Vector3.right, out _hitRight, cube_size);
+        Physics.Raycast(rayD, -Vector3.up, out _hitDown, length_ray);
+        Physics.Raycast(rayF, Vector3.forward, out _hitForward, cube_size);
+        Physics.Raycast(rayB, -Vector3.forward, out _hitBack, cube_size);
+        Physics.Raycast(rayL, -Vector3.right, out _hitLeft, cube_size);
         // Trigger hits are cleared so triggers never block a roll; the floor ray keeps them.
-        r1 = _CheckRay(r1);
-        r3 = _CheckRay(r3);
-        r4 = _CheckRay(r4);
-        r5 = _CheckRay(r5);
+        _hitRight = _CheckRay(_hitRight);
+        _hitForward = _CheckRay(_hitForward);
+        _hitBack = _CheckRay(_hitBack);
+        _hitLeft = _CheckRay(_hitLeft);
         _BackupSaveMePosition();
     }
     void _BackupSaveMePosition()
     {
         // The respawn point is only updated while there is something underneath.
-        if (r2.collider != null)
+        if (_hitDown.collider != null)
         {
             _pointSaveMe = transform.position;
         }
@@ -92,7 +91,7 @@ public class PlayerControl : MonoBehaviour
     /// Animates the drop after a roll. a is moved toward the surface below with growing speed, and
     /// a is reparented to whatever it lands on.
     /// </summary>
-    protected IEnumerator FailMove(Transform a, float t)
+    protected IEnumerator FallMove(Transform a, float t)
     {
         var tg = 0f;
         AngleRenderer();
@@ -101,9 +100,9 @@ public class PlayerControl : MonoBehaviour
             RaycastHit ray;
             Physics.Raycast(a.position, -Vector3.up, out ray, 1000f);
             height = Vector3.Distance(transform.position, ray.point);
-            Vector3 ab = Vector3.zero;
+            Vector3 target = Vector3.zero;
             _isFalling = true;
-            while (Vector3.Distance(a.position, ab) >= 0.05f)
+            while (Vector3.Distance(a.position, target) >= 0.05f)
             {
                 tg += Time.deltaTime;
                 // Step size grows with time squared, giving an accelerating fall.
@@ -116,20 +115,20 @@ public class PlayerControl : MonoBehaviour
                 if (ray.collider != null)
                 {
                     if (!ray.collider.isTrigger)
-                        ab = new Vector3(a.position.x, ray.point.y + cubeSize / 2, a.position.z);
+                        target = new Vector3(a.position.x, ray.point.y + cubeSize / 2, a.position.z);
                     else
-                        ab = new Vector3(a.position.x, a.position.y - 2, a.position.z);
+                        target = new Vector3(a.position.x, a.position.y - 2, a.position.z);
 
                 }
                 else
                 {
-                    ab = new Vector3(a.position.x, a.position.y - 2, a.position.z);
+                    target = new Vector3(a.position.x, a.position.y - 2, a.position.z);
                 }
-                a.position = Vector3.MoveTowards(a.position, ab, t);
+                a.position = Vector3.MoveTowards(a.position, target, t);
             }
             InitRayCast();
             if (turnEnd != null)
-                turnEnd(r2);
+                turnEnd(_hitDown);
             _isFalling = false;
         }
         // Rotation is cleared after the fall, and the child renderer's saved world rotation is
@@ -159,7 +158,7 @@ public class PlayerControl : MonoBehaviour
     public void SaveMe()
     {
         InitRayCast();
-        GetComponent<PlayerState>().ActionTurnBase(r2);
+        GetComponent<PlayerState>().ActionTurnBase(_hitDown);
     }
     public void SetSwipe()
     {
@@ -234,7 +233,7 @@ public class PlayerControl : MonoBehaviour
     {
         InitRayCast();
         if (turnBegin != null)
-            turnBegin(r2);
+            turnBegin(_hitDown);
         _angle = 0;
         transform.rotation = Quaternion.identity;
         transform.GetChild(1).eulerAngles = rotationRenderer;
@@ -284,7 +283,7 @@ public class PlayerControl : MonoBehaviour
                         _angle = 0;
                         return;
                     }
-                    StartCoroutine(FailMove(transform, Time.deltaTime * fallSpeed));
+                    StartCoroutine(FallMove(transform, Time.deltaTime * fallSpeed));
                 }
 
                 _MoveFollowDrag(_direction, _angle);
@@ -342,7 +341,7 @@ public class PlayerControl : MonoBehaviour
                                     _angle = 0;
                                     return;
                                 }
-                                StartCoroutine(FailMove(transform, Time.deltaTime * fallSpeed));
+                                StartCoroutine(FallMove(transform, Time.deltaTime * fallSpeed));
                             }
                             _MoveFollowDrag(_direction, _angle);
                         }
@@ -377,12 +376,12 @@ public class PlayerControl : MonoBehaviour
         _isEndTurn = true;
         _isFixAngle = false;
         if (fallMove)
-            StartCoroutine(FailMove(transform, Time.deltaTime * fallSpeed));
+            StartCoroutine(FallMove(transform, Time.deltaTime * fallSpeed));
     }
     bool _MoveFollowDrag(Vector3 moveDirection, float angle)
     {
         // With no floor under the cube, no roll is allowed.
-        if (r2.collider != null)
+        if (_hitDown.collider != null)
         {
             if (_GetMoveDirection(moveDirection) == MoveDirection.none)
             {
@@ -435,13 +434,13 @@ public class PlayerControl : MonoBehaviour
         switch (direction)
         {
             case MoveDirection.down:
-                return r3;
+                return _hitForward;
             case MoveDirection.left:
-                return r1;
+                return _hitRight;
             case MoveDirection.right:
-                return r5;
+                return _hitLeft;
             case MoveDirection.up:
-                return r4;
+                return _hitBack;
             default:
                 return new RaycastHit();
         }
