@@ -139,12 +139,12 @@ public class CameraFollow : MonoBehaviour
     /// <summary>
     /// Shakes the camera for about half a second and vibrates the device.
     /// </summary>
-    public void Shark()
+    public void Shake()
     {
-        StartCoroutine(_DoShark(_camera.transform, 0.5f, 1));
+        StartCoroutine(_DoShake(_camera.transform, 0.5f, 1));
         Handheld.Vibrate();
     }
-    IEnumerator _DoShark(Transform obj, float amplitude, float time)
+    IEnumerator _DoShake(Transform obj, float amplitude, float time)
     {
         // Kept in the parent's space, so the camera stays with its rig while the rig moves.
         Vector3 trs = obj.transform.localPosition;

@@ -61,7 +61,7 @@ public class Interactive : Elevator
 
 		if (!_isMoved) {
 			_startPosition += GetDirection () * boxSize / 3 * countMove;
-			FindObjectOfType<CameraFollow> ().Shark ();
+			FindObjectOfType<CameraFollow> ().Shake ();
 			_isMoved = true;
 		}
 

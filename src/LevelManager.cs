@@ -120,7 +120,7 @@ public class LevelManager : MonoBehaviour {
             Vector3 newLight = new Vector3(atPos.position.x, atPos.position.y + 3f, atPos.position.z);
             if (_pointEndEffect != null) {
                 _pointEndEffect.transform.position = newLight;
-                _pointEndEffect.GetComponent<ObjectMove>().RefreshArchor();
+                _pointEndEffect.GetComponent<ObjectMove>().RefreshAnchor();
             }
             else {
                 _pointEndEffect = Instantiate<GameObject>(pointEndEffect, newLight, pointEndEffect.transform.rotation);
@@ -175,11 +175,11 @@ public class LevelManager : MonoBehaviour {
             //Get File in Device
             DirectoryInfo dir = new DirectoryInfo(pathLOCAL);
             FileInfo[] fileinfo = dir.GetFiles("*.cr");
-            List<string> fileLength = new List<string>();
+            List<string> fileNames = new List<string>();
             foreach (FileInfo file in fileinfo) {
-                fileLength.Add(file.Name);
+                fileNames.Add(file.Name);
             }
-            return fileLength;
+            return fileNames;
         } catch (System.Exception e) {
             Debugger.Instance.ShowLog(e.ToString());
         }
@@ -187,21 +187,21 @@ public class LevelManager : MonoBehaviour {
     }
 
     private List<string> _GetNamesDataServer(string url) {
-        var Urls = new List<string>();
+        var names = new List<string>();
 
         for (int i = 1; i <= 99999; i++) {
             var _url = url + NAME_FILE + i;
             if (_URLExists(_url)) {
                 string newFileName = NAME_FILE + i;
-                Urls.Add(newFileName);
+                names.Add(newFileName);
             }
             else
                 break;
         }
-        Debugger.Instance.DebugList(Urls);
+        Debugger.Instance.DebugList(names);
         //Remove file names exits in device
-        _RemoveFileDuplicate(_GetNamesFileData(), Urls);
-        return Urls;
+        _RemoveFileDuplicate(_GetNamesFileData(), names);
+        return names;
     }
 
     private bool _URLExists(string url) {

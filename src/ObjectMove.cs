@@ -17,7 +17,7 @@ public class ObjectMove : MonoBehaviour
     /// <summary>
     /// Call after moving the object so the loop swings around its new position.
     /// </summary>
-    public void RefreshArchor()
+    public void RefreshAnchor()
     {
         posFirst = transform.position;
     }

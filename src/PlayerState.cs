@@ -280,8 +280,8 @@ public class PlayerState : MonoBehaviour {
 		//Init Ui
 		isLockController = false;
 		//Init Total Coin in Level
-		GameObject[] _cointList = GameObject.FindGameObjectsWithTag(COIN_TAG);
-		coinCount = _cointList.Length;
+		GameObject[] _coinList = GameObject.FindGameObjectsWithTag(COIN_TAG);
+		coinCount = _coinList.Length;
 		SetActive(true);// fix show mesh fist time play
 	}
 
