@@ -85,22 +85,22 @@ public class AnimationScript : MonoBehaviour
 
     public static IEnumerator ScaleYaxis(Transform obj,float offset, float speed)
     {
-        float time1 = 1f;
+        float time = 1f;
 
         Vector3 scale = obj.localScale;
 
-        while(time1 > 0f)
+        while(time > 0f)
         {
-            time1 -= Time.deltaTime;
+            time -= Time.deltaTime;
             yield return null;
             obj.localScale = Vector3.MoveTowards(obj.localScale, new Vector3(scale.x, scale.y + offset , scale.z), speed);
         }
 
-        time1 = 1f;
+        time = 1f;
 
-        while (time1 > 0f)
+        while (time > 0f)
         {
-            time1 -= Time.deltaTime;
+            time -= Time.deltaTime;
             yield return null;
             obj.localScale = Vector3.MoveTowards(obj.localScale, scale, speed);
         }

@@ -275,8 +275,7 @@ public class LevelManager : MonoBehaviour {
                         };
                         foreach (var item in _objs)
                         {
-                            GameObject _item = (GameObject)item;
-                            _world.levels.Add(_item);
+                            _world.levels.Add((GameObject)item);
                         }
                         worlds.Add(_world);
                         _assetBundle.Unload(false);

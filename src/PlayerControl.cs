@@ -173,10 +173,10 @@ public class PlayerControl : MonoBehaviour
         if (moveDirection != _moveDirectionPass)
         {
             angle = 0;
-            Vector3 pivot1 = _GetPivot(_moveDirectionPass);
-            transform.position += transform.rotation * pivot1;
+            Vector3 pivotPass = _GetPivot(_moveDirectionPass);
+            transform.position += transform.rotation * pivotPass;
             transform.rotation = Quaternion.AngleAxis(Mathf.Abs(angle), _GetAxis(_moveDirectionPass));
-            transform.position -= transform.rotation * pivot1;
+            transform.position -= transform.rotation * pivotPass;
             transform.rotation = Quaternion.identity;
             _moveDirectionPass = moveDirection;
         }

@@ -31,8 +31,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
         {
             if (chars[i].isBuyMoney)
             {
-                string s = SkinPrefix + chars[i].keyStore;
-                characterKey.Add(s);
+                characterKey.Add(SkinPrefix + chars[i].keyStore);
             }
         }
     }
