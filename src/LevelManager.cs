@@ -117,13 +117,13 @@ public class LevelManager : MonoBehaviour {
 
     private void GenPointEndEffect(Transform atPos) {
         if (atPos != null) {
-            Vector3 newLight = new Vector3(atPos.position.x, atPos.position.y + 3f, atPos.position.z);
+            Vector3 effectPosition = new Vector3(atPos.position.x, atPos.position.y + 3f, atPos.position.z);
             if (_pointEndEffect != null) {
-                _pointEndEffect.transform.position = newLight;
+                _pointEndEffect.transform.position = effectPosition;
                 _pointEndEffect.GetComponent<ObjectMove>().RefreshAnchor();
             }
             else {
-                _pointEndEffect = Instantiate<GameObject>(pointEndEffect, newLight, pointEndEffect.transform.rotation);
+                _pointEndEffect = Instantiate<GameObject>(pointEndEffect, effectPosition, pointEndEffect.transform.rotation);
             }
             _pointEndEffect.transform.SetParent(atPos);
             if (atPos.GetComponent<MeshRenderer>() != null) {
@@ -161,11 +161,11 @@ public class LevelManager : MonoBehaviour {
         }
     }
 
-    private void _RemoveFileDuplicate(List<string> listA, List<string> listB_Remove) {
-        for (int i = 0; i < listA.Count; i++) {
-            for (int j = 0; j < listB_Remove.Count; j++) {
-                if (listB_Remove[j] + ".cr" == listA[i])
-                    listB_Remove.RemoveAt(j);
+    private void _RemoveFileDuplicate(List<string> fileNames, List<string> worldNames) {
+        for (int i = 0; i < fileNames.Count; i++) {
+            for (int j = 0; j < worldNames.Count; j++) {
+                if (worldNames[j] + ".cr" == fileNames[i])
+                    worldNames.RemoveAt(j);
             }
         }
     }
