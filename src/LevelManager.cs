@@ -187,21 +187,21 @@ public class LevelManager : MonoBehaviour {
     }
 
     private List<string> _GetNamesDataServer(string url) {
-        var names = new List<string>();
+        var worldNames = new List<string>();
 
         for (int i = 1; i <= 99999; i++) {
             var _url = url + NAME_FILE + i;
             if (_URLExists(_url)) {
                 string newFileName = NAME_FILE + i;
-                names.Add(newFileName);
+                worldNames.Add(newFileName);
             }
             else
                 break;
         }
-        Debugger.Instance.DebugList(names);
+        Debugger.Instance.DebugList(worldNames);
         //Remove file names exits in device
-        _RemoveFileDuplicate(_GetNamesFileData(), names);
-        return names;
+        _RemoveFileDuplicate(_GetNamesFileData(), worldNames);
+        return worldNames;
     }
 
     private bool _URLExists(string url) {
